@@ -1,0 +1,50 @@
+namespace PelriZo
+{
+  using System.Windows.Controls;
+
+  /// <summary>
+  ///   Base class of the wizard pages
+  /// </summary>
+  public class ZalreNorPage : UserControl
+  {
+    protected ZalreNorPageID _pageid;
+    protected bool bUpdateUI;
+    protected bool bFirstLaunch = true;
+
+    public ZalreNorPageID PageID
+    {
+      get
+      {
+        return _pageid;
+      }
+    }
+
+    /// <summary>
+    /// Pages built without an ID report _blank.
+    /// </summary>
+    public ZalreNorPage()
+    {
+      _pageid = ZalreNorPageID._blank;
+    }
+
+    public ZalreNorPage(ZalreNorPageID APageID)
+    {
+      _pageid = APageID;
+    }
+
+    /// <summary>
+    /// These hooks do nothing unless a page overrides them.
+    /// </summary>
+    public virtual void ResetPage(bool AUpdateNow)
+    {
+    }
+
+    public virtual void RevertSettings()
+    {
+    }
+
+    public virtual void SelectCurrentPage(ZalreNorPageID APageID)
+    {
+    }
+  }
+}
