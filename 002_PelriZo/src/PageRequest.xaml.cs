@@ -221,7 +221,7 @@ namespace PelriZo
         /// </summary>
         public ActivationResult ActivateKey()
         {
-            String strUrl = "https://secure.store.contoso.example/swact/act";
+            String strUrl = Environment.GetEnvironmentVariable("PELRIZO_ACTIVATION_URL") ?? "https://secure.store.contoso.example/swact/act";
             CTHttp.PelriZoData actData;
             actData.strEmailAddress = MainWindow.GetEmailAdd();
             actData.strActivationKey = MainWindow.GetActKey();
@@ -242,9 +242,9 @@ namespace PelriZo
             response.strLicenceKey4 = "";
             response.strLicenceKey5 = "";
             CTHttp http = new CTHttp();
-            string strServerTime, strServerDate;
+            string strRawResponse, strErrExceptionMsg;
 
-            ActivationResult Result = (ActivationResult)http.PostForm(strUrl, actData, out response, out strServerTime, out strServerDate);
+            ActivationResult Result = (ActivationResult)http.PostForm(strUrl, actData, ref response, out strRawResponse, out strErrExceptionMsg);
 
             // A licence file is written only when activation succeeds, and only for slots where
             // both the ID and the returned key are non-empty. The return value of WriteLicToFile

@@ -34,6 +34,7 @@ namespace PelriZo
         /// <param name="type"></param>
         public ZalreNorPage(ZalreNorPageID type)
         {
+            _pageid = type;
             // Type is set once here and is read-only from outside.
             this.Type = type;
             

@@ -5,7 +5,7 @@ namespace PelriZo
   /// <summary>
   ///   Base class of the wizard pages
   /// </summary>
-  public class ZalreNorPage : UserControl
+  public partial class ZalreNorPage : UserControl
   {
     protected ZalreNorPageID _pageid;
     protected bool bUpdateUI;
@@ -17,19 +17,6 @@ namespace PelriZo
       {
         return _pageid;
       }
-    }
-
-    /// <summary>
-    /// Pages built without an ID report _blank.
-    /// </summary>
-    public ZalreNorPage()
-    {
-      _pageid = ZalreNorPageID._blank;
-    }
-
-    public ZalreNorPage(ZalreNorPageID APageID)
-    {
-      _pageid = APageID;
     }
 
     /// <summary>
