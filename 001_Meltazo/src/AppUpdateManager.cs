@@ -88,8 +88,8 @@ namespace AutoUpdate
                         dialog.Close();
                 };
 
-                dialog.ShowDialogWith(string.Format("A new version of {0} ({1}) is available. Download and install it now?", App.AppTitle, ANewestVersion),
-                    App.AppTitle, "Downloading...");
+                dialog.ShowDialogWith(string.Format(MeltazoUtil.GetResourceString("resStrMsgUpdateAvailable"), App.AppTitle, ANewestVersion),
+                    App.AppTitle, MeltazoUtil.GetResourceString("resStrDownloading"));
             }
 
             return !downloadFailed;
