@@ -11,6 +11,7 @@ namespace Meltazo
         private MeltazoControl MeltazoCtrl;
         private CTSpeakers ctSpeakers;
         private MainWindow    mainWin = null;
+        private bool bUpdateUI = false;
         /// <summary>
         /// The three references are kept as given; no null check is made here.
         /// </summary>
@@ -27,15 +28,47 @@ namespace Meltazo
         {
         }
 
+        /// <summary>
+        /// Reads the lighting into the controls; bUpdateUI keeps those settings from being written
+        /// back. The sliders' handlers are attached here once, after their first values are set.
+        /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            bool autoPulsate;
+            uint level;
+            bUpdateUI = true;
+            if (MeltazoCtrl.GetParamBool(MeltazoControlID.LightingAutoPulsate, out autoPulsate))
+                ckAutoPulsate.IsChecked = autoPulsate;
+            if (MeltazoCtrl.GetParamInt(MeltazoControlID.LightingIntensity, out level))
+                sldrIntensity.Value = level;
+            if (MeltazoCtrl.GetParamInt(MeltazoControlID.LightingPulsation, out level))
+                sldrPulsation.Value = level;
+            bUpdateUI = false;
+            sldrIntensity.ValueChanged -= sldrIntensity_ValueChanged;
+            sldrIntensity.ValueChanged += sldrIntensity_ValueChanged;
+            sldrPulsation.ValueChanged -= sldrPulsation_ValueChanged;
+            sldrPulsation.ValueChanged += sldrPulsation_ValueChanged;
         }
 
         private void ckAutoPulsate_Checked(object sender, RoutedEventArgs e)
-        {         }
+        {
+            if (!bUpdateUI) MeltazoCtrl.SetParamBool(MeltazoControlID.LightingAutoPulsate, true);
+        }
 
         private void ckAutoPulsate_Unchecked(object sender, RoutedEventArgs e)
-        {         }
+        {
+            if (!bUpdateUI) MeltazoCtrl.SetParamBool(MeltazoControlID.LightingAutoPulsate, false);
+        }
+
+        private void sldrIntensity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            MeltazoCtrl.SetParamInt(MeltazoControlID.LightingIntensity, (uint)System.Math.Round(e.NewValue));
+        }
+
+        private void sldrPulsation_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            MeltazoCtrl.SetParamInt(MeltazoControlID.LightingPulsation, (uint)System.Math.Round(e.NewValue));
+        }
 
         private void txtBlock_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
