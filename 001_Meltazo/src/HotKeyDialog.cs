@@ -320,10 +320,8 @@ namespace Meltazo
             }
             else
             {
-                // With no complete key left, saving means clearing both endpoints. Because of ||,
-                // the recording endpoint is cleared only when clearing the playback endpoint
-                // returns false.
-                return (HotKeyMgr.UnbindAllHotKey(HotKeyEndpointID) || HotKeyMgr.UnbindAllHotKey(HotKeyRecEndpointID));
+                // With no complete key left, saving means clearing both endpoints.
+                return (HotKeyMgr.UnbindAllHotKey(HotKeyEndpointID) | HotKeyMgr.UnbindAllHotKey(HotKeyRecEndpointID));
             }
         }
 

@@ -62,6 +62,7 @@ namespace Meltazo
                 // layout, so every visibility check below still reads the original grids. Handlers
                 // and ShowTHXEffect compare against these fields, so they act on the V2 controls
                 // from here on.
+                btnTHXPower = btnTHXPowerV2;
                 csldrSurround = csldrSurroundV2;
                 ckboxTHXSurround = ckboxTHXSurroundV2;
                 txtTHXSurround = txtTHXSurroundV2;

@@ -1,7 +1,9 @@
 /* Stands in for the hotkey library HKDetect.dll: keeps the hotkey table (each entry belongs to an
    endpoint), registers the enabled keys with RegisterHotKey on its own message thread and calls
-   the registered callback with the entry whose key was pressed. Every table operation runs on that
-   thread (sent to its message-only window), so the table needs no lock. */
+   the registered callback with the entry whose key was pressed, on the thread that called
+   CTInitHotkey (the program's UI thread, through a message-only window made there). Every table
+   operation runs on the message thread (sent to its message-only window), so the table needs no
+   lock. */
 
 #include <windows.h>
 #include <stdlib.h>
@@ -32,10 +34,12 @@ typedef int (CALLBACK *CTHOTKEYCALLBACK)(int eEvent, CTHOTKEY *pCTHotkey, int lp
 #define WM_HK_SET (WM_APP + 2)
 #define WM_HK_UNBIND (WM_APP + 3)
 #define WM_HK_UNINIT (WM_APP + 4)
+#define WM_HK_PRESSED (WM_APP + 5)
 
 static CTHOTKEY *Table = NULL;
 static DWORD TableCount = 0;
 static HWND MsgWindow = NULL;
+static HWND CallbackWindow = NULL;
 static HANDLE MsgThread = NULL;
 static HANDLE WindowReady = NULL;
 static CTHOTKEYCALLBACK HotkeyCallback = NULL;
@@ -149,13 +153,21 @@ static LRESULT CALLBACK HotkeyWindowProc(HWND hWnd, UINT uMsg, WPARAM wParam, LP
         return S_OK;
     case WM_HOTKEY:
         if (wParam >= 1 && wParam <= TableCount && HotkeyCallback != NULL)
-            HotkeyCallback(CTHK_CALLBACKEVENT_HKPRESSED, &Table[wParam - 1], ClientData);
+            SendMessageW(CallbackWindow, WM_HK_PRESSED, 0, (LPARAM)&Table[wParam - 1]);
         return 0;
     case WM_DESTROY:
         PostQuitMessage(0);
         return 0;
     }
     return DefWindowProcW(hWnd, uMsg, wParam, lParam);
+}
+
+/* On the thread that called CTInitHotkey: hands a pressed entry to the callback. */
+static LRESULT CALLBACK CallbackWindowProc(HWND hWnd, UINT uMsg, WPARAM wParam, LPARAM lParam)
+{
+    if (uMsg != WM_HK_PRESSED) return DefWindowProcW(hWnd, uMsg, wParam, lParam);
+    HotkeyCallback(CTHK_CALLBACKEVENT_HKPRESSED, (CTHOTKEY *)lParam, ClientData);
+    return 0;
 }
 
 static DWORD WINAPI MessageThreadProc(LPVOID AParam)
@@ -182,9 +194,15 @@ static int CallMessageThread(UINT AMsg, WPARAM wParam, LPARAM lParam)
 
 __declspec(dllexport) int WINAPI CTInitHotkey(unsigned long long ddwAppFlag, CTHOTKEYCALLBACK lpfnHKCallback, int lpClientData)
 {
+    WNDCLASSW CallbackClass = { 0 };
     HotkeyCallback = lpfnHKCallback;
     ClientData = lpClientData;
     if (MsgWindow != NULL) return S_OK;
+    CallbackClass.lpfnWndProc = CallbackWindowProc;
+    CallbackClass.hInstance = GetModuleHandleW(NULL);
+    CallbackClass.lpszClassName = L"HKDetectCallbackWindow";
+    RegisterClassW(&CallbackClass);
+    CallbackWindow = CreateWindowExW(0, CallbackClass.lpszClassName, L"", 0, 0, 0, 0, 0, HWND_MESSAGE, NULL, CallbackClass.hInstance, NULL);
     WindowReady = CreateEventW(NULL, TRUE, FALSE, NULL);
     MsgThread = CreateThread(NULL, 0, MessageThreadProc, NULL, 0, NULL);
     WaitForSingleObject(WindowReady, INFINITE);
@@ -224,5 +242,7 @@ __declspec(dllexport) int WINAPI CTUninitHotkey(void)
     CloseHandle(MsgThread);
     MsgThread = NULL;
     MsgWindow = NULL;
+    DestroyWindow(CallbackWindow);
+    CallbackWindow = NULL;
     return Result;
 }
