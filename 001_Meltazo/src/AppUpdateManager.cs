@@ -26,9 +26,15 @@ namespace AutoUpdate
             Version newestVersion;
             Uri packageUri;
             UpdateCheckStatus checkStatus = AppUpdateCheck.CheckVersion(Assembly.GetExecutingAssembly().GetName().Version, out newestVersion, out packageUri);
-            // A failed download is reported like a failed check.
-            if (checkStatus == UpdateCheckStatus.UpdateIsAvailable && !ShowDownloadUpdateDialog(newestVersion, packageUri))
-                checkStatus = UpdateCheckStatus.FailToCheck;
+            // The version offered here is not offered again by the automatic check that runs when
+            // the main window is activated after the dialog closes. A failed download is reported
+            // like a failed check.
+            if (checkStatus == UpdateCheckStatus.UpdateIsAvailable)
+            {
+                AutoOfferedVersion = newestVersion;
+                if (!ShowDownloadUpdateDialog(newestVersion, packageUri))
+                    checkStatus = UpdateCheckStatus.FailToCheck;
+            }
             return checkStatus;
         }
 
