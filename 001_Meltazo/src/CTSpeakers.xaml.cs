@@ -143,6 +143,9 @@ namespace Meltazo
                 int run = ++TestRun;
                 Testing = true;
                 TestingRound = ARound;
+                // Set before the worker starts, so a page polling it right after the start does
+                // not read 0 and take the test as already over.
+                if (ARound) _CurrentSpkIndex = AChannels[0];
                 Thread worker = new Thread(() => PlayChannels(run, AChannels));
                 worker.IsBackground = true;
                 worker.Start();

@@ -228,7 +228,8 @@ namespace Meltazo
 
     /// <summary>
     /// Speaker configuration masks: one bit per channel, plus the headphone and built-in speaker
-    /// modes in the top bits.
+    /// modes in the top bits. A layout holds its channel bits twice, in the low 12 bits and again
+    /// from bit 12, as the device reports it (stereo 0x3003; the calibrator compares such values).
     /// </summary>
     public static class MeltazoConst
     {
@@ -241,9 +242,9 @@ namespace Meltazo
         public const uint CONFIG_RR = 0x00000020;
         public const uint CONFIG_SL = 0x00000200;
         public const uint CONFIG_SR = 0x00000400;
-        public const uint CONFIG_STEREO = CONFIG_FL | CONFIG_FR;
-        public const uint CONFIG_QUADRAPHONIC = CONFIG_STEREO | CONFIG_RL | CONFIG_RR;
-        public const uint CONFIG_7POINT1_PHYS_VIRTUAL = 0x20000000 | CONFIG_QUADRAPHONIC | CONFIG_FC | CONFIG_SUBWOOFER | CONFIG_SL | CONFIG_SR;
+        public const uint CONFIG_STEREO = (CONFIG_FL | CONFIG_FR) * 0x1001;
+        public const uint CONFIG_QUADRAPHONIC = (CONFIG_FL | CONFIG_FR | CONFIG_RL | CONFIG_RR) * 0x1001;
+        public const uint CONFIG_7POINT1_PHYS_VIRTUAL = 0x20000000 | (CONFIG_FL | CONFIG_FR | CONFIG_RL | CONFIG_RR | CONFIG_FC | CONFIG_SUBWOOFER | CONFIG_SL | CONFIG_SR) * 0x1001;
         public const uint CONFIG_BUILDIN = 0x40000000;
         public const uint CONFIG_HEADPHONE = 0x80000000;
     }

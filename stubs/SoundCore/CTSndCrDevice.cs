@@ -462,9 +462,10 @@ namespace CTSndCrLib
             ep.Presets["Equalizer"] = new CTSndCrPresetGroup { Params = bands, StandardCount = 10 };
             ep.Presets["EAX3"] = new CTSndCrPresetGroup { Params = new string[0], StandardCount = 8 };
             // Speaker masks: one bit per channel (FL 0x1, FR 0x2, FC 0x4, LFE 0x8, RL 0x10, RR 0x20, SL 0x200,
-            // SR 0x400); stereo, quadraphonic, 5.1, 7.1, headphone (0x80000000), 7.1 virtual (0x20000000 | 7.1).
-            const uint Stereo = 0x3, Headphone = 0x80000000;
-            ep.SpeakerConfigs = new uint[] { Stereo, 0x33, 0x60F, 0x63F, Headphone, 0x2000063F };
+            // SR 0x400), a layout's bits twice (low 12 bits and again from bit 12); stereo, quadraphonic,
+            // 5.1, 7.1, headphone (0x80000000), 7.1 virtual (0x20000000 | 7.1).
+            const uint Stereo = 0x3003, Headphone = 0x80000000;
+            ep.SpeakerConfigs = new uint[] { Stereo, 0x33033, 0x60F60F, 0x63F63F, Headphone, 0x2063F63F };
             ep.Add("SpkConfig", I, Stereo, 0, uint.MaxValue, 1);
             ep.MultiplexOutputs = new uint[] { 1, 2 };
             ep.Add("SpkMultiplexOutput", I, 1, 0, 2, 1);
