@@ -48,14 +48,7 @@ namespace Meltazo
         /// </summary>
         public static void LaunchSetupWizard(bool AWaitForExit)
         {
-            string WizardPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SetupWizardExe);
-            if (!File.Exists(WizardPath))
-            {
-                MeltazoUtil.ShowMessageBox(string.Format(MeltazoUtil.GetResourceString("resStrErrSetupWizardNotFound"), SetupWizardExe), AppTitle, MessageBoxButton.OK);
-                return;
-            }
-
-            Process Wizard = Process.Start(WizardPath);
+            Process Wizard = MeltazoUtil.StartFromAppFolder(SetupWizardExe, "resStrErrSetupWizardNotFound");
             if (AWaitForExit && Wizard != null)
                 Wizard.WaitForExit();
         }

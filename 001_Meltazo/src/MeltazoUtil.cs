@@ -601,7 +601,7 @@ namespace Meltazo
         /// Starts AFileName from the program's folder; when it is not there, says so with the
         /// message AMissingKey ({0} = the file name) and returns null.
         /// </summary>
-        private static Process StartFromAppFolder(string AFileName, string AMissingKey)
+        internal static Process StartFromAppFolder(string AFileName, string AMissingKey)
         {
             string FullName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AFileName);
             if (!File.Exists(FullName))
