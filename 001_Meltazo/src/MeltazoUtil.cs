@@ -462,9 +462,9 @@ namespace Meltazo
                     return GetResourceString("resStrStereo");
                 case MeltazoConst.CONFIG_QUADRAPHONIC:
                     return GetResourceString("resStrQuadraphonic");
-                case (MeltazoConst.CONFIG_FL | MeltazoConst.CONFIG_FR | MeltazoConst.CONFIG_FC | MeltazoConst.CONFIG_SUBWOOFER | MeltazoConst.CONFIG_SL | MeltazoConst.CONFIG_SR) * 0x1001:
+                case MeltazoConst.CONFIG_5POINT1:
                     return GetResourceString("resStr51Surround");
-                case (MeltazoConst.CONFIG_FL | MeltazoConst.CONFIG_FR | MeltazoConst.CONFIG_RL | MeltazoConst.CONFIG_RR | MeltazoConst.CONFIG_FC | MeltazoConst.CONFIG_SUBWOOFER | MeltazoConst.CONFIG_SL | MeltazoConst.CONFIG_SR) * 0x1001:
+                case MeltazoConst.CONFIG_7POINT1:
                     return GetResourceString("resStr71Surround");
                 case MeltazoConst.CONFIG_7POINT1_PHYS_VIRTUAL:
                     return GetResourceString("resStrVirtual71Surround");
