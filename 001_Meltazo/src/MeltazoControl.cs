@@ -359,7 +359,7 @@ namespace Meltazo
         {
             CTSndCrSession Session = GetSession(AID);
             List<CTSndCrPreset> Presets = new List<CTSndCrPreset>();
-            if (Session == null || !Session.GetPresets(GetPresetGroup(AID), Presets)) return false;
+            if (Session == null || !Session.GetPresets(AID.ToString(), Presets)) return false;
             AList.Clear();
             foreach (CTSndCrPreset Preset in Presets)
             {
@@ -388,26 +388,13 @@ namespace Meltazo
         public bool SavePreset(MeltazoControlID AID, string AName)
         {
             CTSndCrSession Session = GetSession(AID);
-            return Session != null && AName.Length <= MaxPresetChars && Session.SavePreset(GetPresetGroup(AID), AName);
+            return Session != null && AName.Length <= MaxPresetChars && Session.SavePreset(AID.ToString(), AName);
         }
 
         public bool RemovePreset(MeltazoControlID AID, int AIndex)
         {
             CTSndCrSession Session = GetSession(AID);
-            return Session != null && Session.RemovePreset(GetPresetGroup(AID), AIndex);
-        }
-
-        /// <summary>
-        /// The preset group of a preset control: its name without the preset ending, e.g. "Equalizer".
-        /// </summary>
-        private static string GetPresetGroup(MeltazoControlID AID)
-        {
-            string Name = AID.ToString();
-            foreach (string Suffix in new[] { "EnumPreset", "SavePreset", "RemovePreset", "ActivePreset" })
-            {
-                if (Name.EndsWith(Suffix, StringComparison.Ordinal)) return Name.Substring(0, Name.Length - Suffix.Length);
-            }
-            return Name;
+            return Session != null && Session.RemovePreset(AID.ToString(), AIndex);
         }
 
         #endregion

@@ -190,13 +190,13 @@ namespace CTSndCrLib
             return true;
         }
 
-        /// <summary>Standard presets (IDs 1..n) then custom ones (IDs from 101).</summary>
-        public bool GetPresets(string AGroup, List<CTSndCrPreset> AList)
+        /// <summary>Standard presets (IDs 1..n) then custom ones (IDs from 101) of the preset group of control AName.</summary>
+        public bool GetPresets(string AName, List<CTSndCrPreset> AList)
         {
             lock (DeviceLock)
             {
-                CTSndCrPresetGroup g;
-                if (!Endpoint.Presets.TryGetValue(AGroup, out g)) return false;
+                CTSndCrPresetGroup g = FindPresetGroup(AName);
+                if (g == null) return false;
                 for (int i = 1; i <= g.StandardCount; i++)
                     AList.Add(new CTSndCrPreset { ID = i, Name = "" });
                 AList.AddRange(g.Custom);
@@ -204,14 +204,15 @@ namespace CTSndCrLib
             }
         }
 
-        /// <summary>Saves the group's current values as a custom preset and makes it active.</summary>
-        public bool SavePreset(string AGroup, string AName)
+        /// <summary>Saves the current values of control AControl's preset group as a custom preset and makes it active.</summary>
+        public bool SavePreset(string AControl, string AName)
         {
             List<KeyValuePair<string, double>> changes = new List<KeyValuePair<string, double>>();
             lock (DeviceLock)
             {
-                CTSndCrPresetGroup g;
-                if (!Endpoint.Presets.TryGetValue(AGroup, out g) || string.IsNullOrEmpty(AName)) return false;
+                string AGroup = PresetGroupName(AControl);
+                if (AGroup == null || string.IsNullOrEmpty(AName)) return false;
+                CTSndCrPresetGroup g = Endpoint.Presets[AGroup];
                 int id = 101;
                 foreach (CTSndCrPreset c in g.Custom) id = Math.Max(id, c.ID + 1);
                 double[] values = new double[g.Params.Length];
@@ -226,14 +227,15 @@ namespace CTSndCrLib
             return true;
         }
 
-        /// <summary>Removes a custom preset; an active one leaves the group without a preset.</summary>
-        public bool RemovePreset(string AGroup, int AID)
+        /// <summary>Removes a custom preset of control AControl's preset group; an active one leaves the group without a preset.</summary>
+        public bool RemovePreset(string AControl, int AID)
         {
             List<KeyValuePair<string, double>> changes = new List<KeyValuePair<string, double>>();
             lock (DeviceLock)
             {
-                CTSndCrPresetGroup g;
-                if (!Endpoint.Presets.TryGetValue(AGroup, out g)) return false;
+                string AGroup = PresetGroupName(AControl);
+                if (AGroup == null) return false;
+                CTSndCrPresetGroup g = Endpoint.Presets[AGroup];
                 if (g.Custom.RemoveAll(c => c.ID == AID) == 0) return false;
                 changes.Add(new KeyValuePair<string, double>(AGroup + "RemovePreset", AID));
                 if (g.Active == (uint)AID)
