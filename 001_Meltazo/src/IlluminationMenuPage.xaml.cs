@@ -30,7 +30,7 @@ namespace Meltazo
 
         /// <summary>
         /// Reads the lighting into the controls; bUpdateUI keeps those settings from being written
-        /// back. The sliders' handlers are attached here once, after their first values are set.
+        /// back.
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
@@ -44,10 +44,6 @@ namespace Meltazo
             if (MeltazoCtrl.GetParamInt(MeltazoControlID.LightingPulsation, out level))
                 sldrPulsation.Value = level;
             bUpdateUI = false;
-            sldrIntensity.ValueChanged -= sldrIntensity_ValueChanged;
-            sldrIntensity.ValueChanged += sldrIntensity_ValueChanged;
-            sldrPulsation.ValueChanged -= sldrPulsation_ValueChanged;
-            sldrPulsation.ValueChanged += sldrPulsation_ValueChanged;
         }
 
         private void ckAutoPulsate_Checked(object sender, RoutedEventArgs e)
@@ -62,12 +58,12 @@ namespace Meltazo
 
         private void sldrIntensity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            MeltazoCtrl.SetParamInt(MeltazoControlID.LightingIntensity, (uint)System.Math.Round(e.NewValue));
+            if (!bUpdateUI) MeltazoCtrl.SetParamInt(MeltazoControlID.LightingIntensity, (uint)System.Math.Round(e.NewValue));
         }
 
         private void sldrPulsation_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            MeltazoCtrl.SetParamInt(MeltazoControlID.LightingPulsation, (uint)System.Math.Round(e.NewValue));
+            if (!bUpdateUI) MeltazoCtrl.SetParamInt(MeltazoControlID.LightingPulsation, (uint)System.Math.Round(e.NewValue));
         }
 
         private void txtBlock_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
