@@ -19,7 +19,7 @@ namespace Meltazo
 
         public CTVolumeSlider()
         {
-            btnMute.Content = "Mute";
+            btnMute.SetResourceReference(ContentProperty, "resStrMute");
             btnMute.Click += MuteButtonClick;
             sldrVolume.Maximum = 1.0;
             sldrVolume.SmallChange = 0.01;
