@@ -21,6 +21,7 @@ namespace Meltazo
         private readonly Dictionary<string, SoundCoreObject> RecordingObjects = new Dictionary<string, SoundCoreObject>();
         private SoundCoreObject CurrentPlayback;
         private SoundCoreObject CurrentRecording;
+        private bool ControlPermitted;
 
         #region Endpoints
 
@@ -64,6 +65,7 @@ namespace Meltazo
             RecordingObjects.Clear();
             CurrentPlayback = null;
             CurrentRecording = null;
+            ControlPermitted = false;
         }
 
         public string GetCurrentPlaybackEndpointID()
@@ -125,24 +127,26 @@ namespace Meltazo
         #region Control permission and context
 
         /// <summary>
-        /// True when this panel holds control of the current playback endpoint (or, without one, of
-        /// the recording endpoint).
+        /// True when this panel holds control: what SetDeviceControlPermissionState and
+        /// RevokeDeviceControlPermissionState last left, cleared by ClearAllEndpoints. When another
+        /// client takes the device, this stays true until the panel revokes its own control.
         /// </summary>
         public bool GetDeviceControlPermitted()
         {
-            SoundCoreObject Obj = CurrentPlayback ?? CurrentRecording;
-            return Obj != null && Obj.Session != null && Obj.Session.HasControl;
+            return ControlPermitted;
         }
 
         /// <summary>
-        /// Takes or gives up control of both current endpoints; true when control is held afterwards.
+        /// Takes or gives up control of both current endpoints; true when control of the playback
+        /// endpoint (or, without one, of the recording endpoint) is held afterwards.
         /// </summary>
         public bool SetDeviceControlPermissionState(bool AState)
         {
-            if (CurrentPlayback == null && CurrentRecording == null) return false;
+            SoundCoreObject Obj = CurrentPlayback ?? CurrentRecording;
             if (CurrentPlayback != null) SetDeviceControlPermissionState(CurrentPlayback, AState);
             if (CurrentRecording != null) SetDeviceControlPermissionState(CurrentRecording, AState);
-            return AState && GetDeviceControlPermitted();
+            ControlPermitted = AState && Obj != null && Obj.Session != null && Obj.Session.HasControl;
+            return ControlPermitted;
         }
 
         public bool SetDeviceControlPermissionState(SoundCoreObject AObj, bool AState)

@@ -151,7 +151,7 @@ namespace Meltazo.Tests
         }
 
         [Fact]
-        public void ControlTakenByAnotherClient_RaisesDeviceControlPermissionState()
+        public void ControlTakenByAnotherClient_RaisesDeviceControlPermissionState_AndStaysHeldUntilRevoked()
         {
             MeltazoControl Other = new MeltazoControl();
             try
@@ -159,9 +159,17 @@ namespace Meltazo.Tests
                 Assert.True(Ctrl.SetDeviceControlPermissionState(true));
                 Bind(Other);
                 Assert.True(Other.SetDeviceControlPermissionState(true));
-
-                Assert.False(Ctrl.GetDeviceControlPermitted());
                 Assert.Contains(Calls, c => c.Item2 == MeltazoControlID.DeviceControlPermissionState);
+
+                // MainWindow.UpdateDeviceControlPermissionState(false) reads the control the panel
+                // held, then revokes it: only then is it gone, and the other client keeps the device.
+                Assert.True(Ctrl.GetDeviceControlPermitted());
+                Ctrl.RevokeDeviceControlPermissionState();
+                Assert.False(Ctrl.GetDeviceControlPermitted());
+                Assert.True(Other.GetDeviceControlPermitted());
+                Assert.True(Ctrl.SetDeviceControlPermissionState(true));
+                Ctrl.ClearAllEndpoints();
+                Assert.False(Ctrl.GetDeviceControlPermitted());
             }
             finally
             {
