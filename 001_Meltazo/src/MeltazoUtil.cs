@@ -56,6 +56,7 @@ namespace Meltazo
         private static readonly SolidColorBrush AlertTextBrush = CreateFrozenBrush(Colors.Red);
 
         private static MeltazoControl MalCtrl = null;
+        private static readonly HashSet<FrameworkElement> CollapsedByValidation = new HashSet<FrameworkElement>();
         private static StDeviceInfo CurrentDevice;
         private static bool InternalTest = false;
         private static bool ThemeTest = false;
@@ -287,13 +288,19 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Shows and enables AControl when the device has the control, else collapses and
-        /// disables it.
+        /// Enables AControl when the device has the control, else collapses and disables it. Only
+        /// what a validation collapsed is shown again: an element its page hid stays hidden.
         /// </summary>
         public static void ValidateControl(MeltazoControlID AID, FrameworkElement AControl)
         {
             bool HasControl = ValidateFeature(AID);
-            AControl.Visibility = HasControl ? Visibility.Visible : Visibility.Collapsed;
+            if (!HasControl && AControl.Visibility != Visibility.Collapsed)
+            {
+                CollapsedByValidation.Add(AControl);
+                AControl.Visibility = Visibility.Collapsed;
+            }
+            else if (HasControl && CollapsedByValidation.Remove(AControl))
+                AControl.Visibility = Visibility.Visible;
             AControl.IsEnabled = HasControl;
         }
 
