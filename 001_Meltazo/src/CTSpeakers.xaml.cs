@@ -182,6 +182,7 @@ namespace Meltazo
         public void TurnOffAllPlaybackEffect(MeltazoControl ACtrl, MainWindow AWin)
         {
             if (EffectsTurnedOff != null) return;
+            if (AWin != null) AWin.OnSpeakerTestEffects(false);
             EffectsTurnedOff = new List<MeltazoControlID>();
             foreach (MeltazoControlID id in PlaybackEffects)
             {
@@ -202,6 +203,7 @@ namespace Meltazo
                 ACtrl.SetParamBool(id, true);
             }
             EffectsTurnedOff = null;
+            if (AWin != null) AWin.OnSpeakerTestEffects(true);
         }
 
         /// <summary>

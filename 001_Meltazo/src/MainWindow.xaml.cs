@@ -73,6 +73,7 @@ namespace Meltazo
         CTAudioLibrary CTAudLib;
         EncoderManager EncoderMgr;
         MeltazoProfile ProfileMgr;
+        bool ProfileCurrentBeforeTest = false;
         MeltazoHWProfile SpkHWProfileMgr;
         MeltazoHWProfile MicHWProfileMgr;
         MeltazoFeaturesList MeltazoFtList;
@@ -1457,6 +1458,19 @@ namespace Meltazo
         {
             if (ProfileMgr != null)
                 ProfileMgr.PauseUpdateForTHXSurround(AEnable);
+        }
+
+        /// <summary>
+        /// The speaker test turns the playback effects off (AEnd false) and on again (AEnd true). A
+        /// profile current when it began is current again at its end, once the device's reports of
+        /// the effects (queued before this) have been handled and every setting matches it.
+        /// </summary>
+        public void OnSpeakerTestEffects(bool AEnd)
+        {
+            if (ProfileMgr == null) return;
+            if (!AEnd) ProfileCurrentBeforeTest = ProfileMgr.IsProfileCurrent();
+            else if (ProfileCurrentBeforeTest)
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(ProfileMgr.RestoreProfileCurrent));
         }
         private void OnHWProfileEdit()
         {

@@ -404,6 +404,23 @@ namespace Meltazo
         }
 
         /// <summary>
+        /// True when a profile is loaded and the settings have not drifted from it.
+        /// </summary>
+        public bool IsProfileCurrent()
+        {
+            return !HasModified && CurrentProfileFullName != "";
+        }
+
+        /// <summary>
+        /// After a temporary change (the speaker test's effects), the profile is current again when
+        /// every setting matches it.
+        /// </summary>
+        public void RestoreProfileCurrent()
+        {
+            if (HasModified && CurrentProfileFullName != "" && CompareMeltazoSettings(MalXMLList)) SetProfileModified(false);
+        }
+
+        /// <summary>
         /// Always raises ProfileChanged, even when the flag does not change.
         /// </summary>
         public void SetProfileModified(bool AModified)
