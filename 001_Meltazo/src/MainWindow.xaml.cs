@@ -515,8 +515,8 @@ namespace Meltazo
 
                     try
                     {
-                        this.Resources["resStrFtSBXProStudio"] = this.Resources["resStrAcousticEngine"];
-                        this.Resources["resStrFtEAXAndEQ"] = this.Resources["resStrFtEqualizer"];
+                        Application.Current.Resources["resStrFtSBXProStudio"] = Application.Current.Resources["resStrAcousticEngine"];
+                        Application.Current.Resources["resStrFtEAXAndEQ"] = Application.Current.Resources["resStrFtEqualizer"];
                     }
                     catch (Exception)
                     {
