@@ -84,12 +84,19 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Loads the product, ends at once when started at sign-in ("/r") while run at start-up is
-        /// switched off, then starts the hotkeys, shows the main window and puts up the tray icon.
+        /// Loads the product (ends with a message when the dat file names none it knows), ends at
+        /// once when started at sign-in ("/r") while run at start-up is switched off, then starts
+        /// the hotkeys, shows the main window and puts up the tray icon.
         /// </summary>
         private void App_Startup(object sender, StartupEventArgs e)
         {
-            ProductInfo.LoadProductInfo();
+            if (!ProductInfo.LoadProductInfo())
+            {
+                MessageBox.Show(string.Format(MeltazoUtil.GetResourceString("resStrErrProductInfo"),
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Util.GetAppExeNameWithoutExt() + ".dat")));
+                Shutdown();
+                return;
+            }
 
             CTLoadRsLibrary.CTSetPreferredUILanguages(null, null, null, CTLoadRsLibrary.CTSETPREFERREDUILANGUAGES.CTSETPREFERREDUILANGUAGES_ProcessElseThread);
 
