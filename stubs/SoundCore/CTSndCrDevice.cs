@@ -3,9 +3,17 @@
 // and custom), speaker configurations, multiplex outputs, speaker enhancement presets, the context and
 // the control permission live in memory. Sets are range-checked and every change is reported to the
 // sessions open on the endpoint, as the driver would. Test tones are recorded, not played.
+// Like the real device, it keeps what the program sets between runs: parameter values (the speaker
+// configuration among them), active and custom presets, enhancement presets and the context are saved
+// to a file on every change and loaded when the device is created (the first session opens after none
+// was open). The file is the one MELTAZO_DEVICE_FILE names, else SimulatedAudioDevice\Device.txt in
+// the user's local application data.
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using Meltazo;
 
 namespace CTSndCrLib
@@ -68,8 +76,12 @@ namespace CTSndCrLib
     /// </summary>
     public class CTSndCrSession
     {
+        /// <summary>Environment variable naming the file the device keeps its settings in.</summary>
+        public const string StateFileVariable = "MELTAZO_DEVICE_FILE";
+
         private static readonly object DeviceLock = new object();
-        private static readonly List<CTSndCrEndpoint> Endpoints = new List<CTSndCrEndpoint> { CreatePlayback(), CreateRecording() };
+        private static List<CTSndCrEndpoint> Endpoints;
+        private static string StateFile;
 
         private readonly CTSndCrEndpoint Endpoint;
         private readonly CTSndCrNotifyProc NotifyProc;
@@ -88,6 +100,7 @@ namespace CTSndCrLib
             if (!string.Equals(ACLSID, CTSoundCoreDevice.CLSID, StringComparison.OrdinalIgnoreCase)) return null;
             lock (DeviceLock)
             {
+                if (Endpoints == null) CreateDevice();
                 CTSndCrEndpoint ep = Endpoints.Find(e => string.Equals(e.ID, AEndpointID, StringComparison.OrdinalIgnoreCase));
                 if (ep == null) return null;
                 CTSndCrSession s = new CTSndCrSession(ep, AProc);
@@ -102,6 +115,7 @@ namespace CTSndCrLib
             {
                 Endpoint.Sessions.Remove(this);
                 if (Endpoint.ControlHolder == this) Endpoint.ControlHolder = null;
+                if (Endpoints != null && Endpoints.All(e => e.Sessions.Count == 0)) Endpoints = null;
             }
         }
 
@@ -185,6 +199,7 @@ namespace CTSndCrLib
                     if (group == null || !AName.EndsWith("ActivePreset")) return false;
                     if (!SelectPreset(group, (uint)AValue, changes)) return false;
                 }
+                SaveDevice();
             }
             Notify(CTSoundCore._etEventMask.ETVM_PARAMETER, changes);
             return true;
@@ -221,6 +236,7 @@ namespace CTSndCrLib
                 g.Active = (uint)id;
                 changes.Add(new KeyValuePair<string, double>(AGroup + "SavePreset", id));
                 changes.Add(new KeyValuePair<string, double>(AGroup + "ActivePreset", id));
+                SaveDevice();
             }
             Notify(CTSoundCore._etEventMask.ETVM_ENUMLIST_CHANGED, changes.GetRange(0, 1));
             Notify(CTSoundCore._etEventMask.ETVM_PARAMETER, changes.GetRange(1, 1));
@@ -243,6 +259,7 @@ namespace CTSndCrLib
                     g.Active = 0;
                     changes.Add(new KeyValuePair<string, double>(AGroup + "ActivePreset", 0));
                 }
+                SaveDevice();
             }
             Notify(CTSoundCore._etEventMask.ETVM_ENUMLIST_CHANGED, changes.GetRange(0, 1));
             Notify(CTSoundCore._etEventMask.ETVM_PARAMETER, changes.GetRange(1, changes.Count - 1));
@@ -289,7 +306,10 @@ namespace CTSndCrLib
             string[] names;
             if (!Endpoint.Enhancements.TryGetValue(ASpeakerConfig, out names) || AIndex >= names.Length) return false;
             lock (DeviceLock)
+            {
                 Endpoint.ActiveEnhancement[ASpeakerConfig] = AIndex;
+                SaveDevice();
+            }
             Notify(CTSoundCore._etEventMask.ETVM_PARAMETER, new List<KeyValuePair<string, double>> { new KeyValuePair<string, double>("SpkEnhancementPreset", AIndex) });
             return true;
         }
@@ -300,7 +320,10 @@ namespace CTSndCrLib
         {
             if (!Enum.IsDefined(typeof(CTSoundCore._etContext), AContext)) return false;
             lock (DeviceLock)
+            {
                 Endpoint.Context = AContext;
+                SaveDevice();
+            }
             Notify(CTSoundCore._etEventMask.ETVM_MODE, new List<KeyValuePair<string, double>> { new KeyValuePair<string, double>("", (uint)AContext) });
             return true;
         }
@@ -364,6 +387,7 @@ namespace CTSndCrLib
                     changes.Add(new KeyValuePair<string, double>(g.Key + "ActivePreset", 0));
                 }
                 Endpoint.ActiveEnhancement.Clear();
+                SaveDevice();
             }
             Notify(CTSoundCore._etEventMask.ETVM_PARAMETER, changes);
         }
@@ -422,6 +446,66 @@ namespace CTSndCrLib
                     if (s.NotifyProc != null) s.NotifyProc(AMask, c.Key, bits, EndpointID);
                 }
             }
+        }
+
+        /// <summary>
+        /// Creates the endpoints with their factory settings, then applies what the file kept. A line
+        /// is "&lt;endpoint&gt; param|active|enhancement|context &lt;key&gt; &lt;value&gt;" or
+        /// "&lt;endpoint&gt; custom &lt;group&gt; &lt;id&gt; &lt;values, comma-separated&gt; &lt;name&gt;"; a line
+        /// that names nothing this device has, or a value out of range, is passed over.
+        /// </summary>
+        private static void CreateDevice()
+        {
+            Endpoints = new List<CTSndCrEndpoint> { CreatePlayback(), CreateRecording() };
+            StateFile = Environment.GetEnvironmentVariable(StateFileVariable) ?? Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SimulatedAudioDevice", "Device.txt");
+            if (!File.Exists(StateFile)) return;
+            foreach (string line in File.ReadAllLines(StateFile))
+            {
+                string[] f = line.Split(new[] { ' ' }, 6);
+                CTSndCrEndpoint ep = f.Length < 4 ? null : Endpoints.Find(e => e.ID == f[0]);
+                CTSndCrParam p;
+                CTSndCrPresetGroup g;
+                uint key;
+                if (ep == null) continue;
+                if (f[1] == "param" && ep.Params.TryGetValue(f[2], out p))
+                {
+                    double v = double.Parse(f[3], CultureInfo.InvariantCulture);
+                    if (v >= p.Min && v <= p.Max) p.Value = v;
+                }
+                else if (f[1] == "active" && ep.Presets.TryGetValue(f[2], out g))
+                    g.Active = uint.Parse(f[3]);
+                else if (f[1] == "custom" && f.Length == 6 && ep.Presets.TryGetValue(f[2], out g))
+                    g.Custom.Add(new CTSndCrPreset { ID = int.Parse(f[3]), IsCustom = true, Name = f[5],
+                        Values = f[4].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray() });
+                else if (f[1] == "enhancement" && uint.TryParse(f[2], out key) && ep.Enhancements.ContainsKey(key))
+                    ep.ActiveEnhancement[key] = uint.Parse(f[3]);
+                else if (f[1] == "context")
+                    ep.Context = (CTSoundCore._etContext)int.Parse(f[3]);
+            }
+        }
+
+        /// <summary>Writes what the program has set on every endpoint to the file, as CreateDevice reads it.</summary>
+        private static void SaveDevice()
+        {
+            List<string> lines = new List<string>();
+            foreach (CTSndCrEndpoint ep in Endpoints)
+            {
+                foreach (KeyValuePair<string, CTSndCrParam> p in ep.Params)
+                    lines.Add(ep.ID + " param " + p.Key + " " + p.Value.Value.ToString("R", CultureInfo.InvariantCulture));
+                foreach (KeyValuePair<string, CTSndCrPresetGroup> g in ep.Presets)
+                {
+                    lines.Add(ep.ID + " active " + g.Key + " " + g.Value.Active);
+                    foreach (CTSndCrPreset c in g.Value.Custom)
+                        lines.Add(ep.ID + " custom " + g.Key + " " + c.ID + " "
+                            + string.Join(",", c.Values.Select(v => v.ToString("R", CultureInfo.InvariantCulture))) + " " + c.Name);
+                }
+                foreach (KeyValuePair<uint, uint> e in ep.ActiveEnhancement)
+                    lines.Add(ep.ID + " enhancement " + e.Key + " " + e.Value);
+                lines.Add(ep.ID + " context - " + (int)ep.Context);
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
+            File.WriteAllLines(StateFile, lines);
         }
 
         private static CTSndCrEndpoint CreatePlayback()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Meltazo;
 using Xunit;
 
@@ -7,7 +8,7 @@ namespace Meltazo.Tests
 {
     /// <summary>
     /// The device-control layer as the pages use it, on the simulated device of the Sound Core
-    /// stand-in (bound the way MainWindow.InitializeDevice binds it).
+    /// stand-in (bound the way MainWindow.InitializeDevice binds it), each test on its own state file.
     /// </summary>
     public class MeltazoControlTests : IDisposable
     {
@@ -15,8 +16,11 @@ namespace Meltazo.Tests
         private readonly List<Tuple<CTSoundCore._etEventMask, MeltazoControlID, uint, string>> Calls =
             new List<Tuple<CTSoundCore._etEventMask, MeltazoControlID, uint, string>>();
 
+        private readonly string StateFile = Path.Combine(Path.GetTempPath(), "MeltazoDevice-" + Guid.NewGuid().ToString("N") + ".txt");
+
         public MeltazoControlTests()
         {
+            Environment.SetEnvironmentVariable(CTSndCrLib.CTSndCrSession.StateFileVariable, StateFile);
             Bind(Ctrl);
             Ctrl.RestoreDefault();
             Ctrl.MeltazoCallback += (AMask, AID, AParam, AEndpointID) => Calls.Add(Tuple.Create(AMask, AID, AParam, AEndpointID));
@@ -25,6 +29,7 @@ namespace Meltazo.Tests
         public void Dispose()
         {
             Ctrl.ClearAllEndpoints();
+            File.Delete(StateFile);
         }
 
         private static void Bind(MeltazoControl ACtrl)
@@ -49,6 +54,36 @@ namespace Meltazo.Tests
             Assert.Equal(0.3, Level);
             Assert.Contains(Tuple.Create(CTSoundCore._etEventMask.ETVM_PARAMETER, MeltazoControlID.THXSurroundEnable, 1u, CTSoundCoreDevice.PlaybackEndpointID), Calls);
             Assert.Contains(Calls, c => c.Item2 == MeltazoControlID.THXSurroundValue && BitConverter.ToSingle(BitConverter.GetBytes(c.Item3), 0) == 0.3f);
+        }
+
+        [Fact]
+        public void Settings_AreThereAgain_WhenTheDeviceIsCreatedAnewOnTheSameFile()
+        {
+            List<stEnumPresetData> List = new List<stEnumPresetData>();
+            uint Config, Active;
+            double Delay, Band;
+            Ctrl.SetParamInt(MeltazoControlID.SpkConfig, MeltazoConst.CONFIG_HEADPHONE);
+            Ctrl.SetParamDouble(MeltazoControlID.SpkCalibratorFrontLeftDelay, 0.0125);
+            Ctrl.SetParamDouble(MeltazoControlID.EqualizerBand2, 4.5);
+            Assert.True(Ctrl.SavePreset(MeltazoControlID.EqualizerSavePreset, "Movie Night"));
+
+            // The program ends (no session is left on the device) and starts again.
+            Ctrl.ClearAllEndpoints();
+            Bind(Ctrl);
+
+            Ctrl.GetParamInt(MeltazoControlID.SpkConfig, out Config);
+            Assert.Equal(MeltazoConst.CONFIG_HEADPHONE, Config);
+            Ctrl.GetParamDouble(MeltazoControlID.SpkCalibratorFrontLeftDelay, out Delay);
+            Assert.Equal(0.0125, Delay);
+            Ctrl.GetPresetList(MeltazoControlID.EqualizerEnumPreset, List);
+            stPresetInfo Custom = List.Find(p => p.presetInfo.presetType == etPresetType.ePresetType_Custom).presetInfo;
+            Assert.Equal("Movie Night", new string(Custom.presetName).TrimEnd('\0'));
+            Ctrl.GetActivePreset(MeltazoControlID.EqualizerActivePreset, out Active);
+            Assert.Equal((uint)Custom.presetId, Active);
+            Ctrl.SetActivePreset(MeltazoControlID.EqualizerActivePreset, 1);
+            Ctrl.SetActivePreset(MeltazoControlID.EqualizerActivePreset, Active);
+            Ctrl.GetParamDouble(MeltazoControlID.EqualizerBand2, out Band);
+            Assert.Equal(4.5, Band);
         }
 
         [Fact]
