@@ -3,9 +3,12 @@
    the registered callback with the entry whose key was pressed, on the thread that called
    CTInitHotkey (the program's UI thread, through a message-only window made there). Every table
    operation runs on the message thread (sent to its message-only window), so the table needs no
-   lock. */
+   lock. Like the real library, it keeps the table across runs: every change is saved to the user's
+   %LOCALAPPDATA%\HKDetect\Hotkeys.txt, which CTInitHotkey loads and whose enabled keys it
+   registers again. */
 
 #include <windows.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <wchar.h>
 
@@ -68,6 +71,46 @@ static void UnregisterAll(void)
     }
 }
 
+/* The file the table is kept in; FALSE when there is no local application data folder. */
+static BOOL GetTableFile(WCHAR *APath)
+{
+    DWORD Length = GetEnvironmentVariableW(L"LOCALAPPDATA", APath, MAX_PATH);
+    if (Length == 0 || Length + 20 > MAX_PATH) return FALSE;
+    wcscat(APath, L"\\HKDetect");
+    CreateDirectoryW(APath, NULL);
+    wcscat(APath, L"\\Hotkeys.txt");
+    return TRUE;
+}
+
+/* One entry a line: task ID, modifiers, virtual key, enabled flag and endpoint ID ("-" for none). */
+static void SaveTable(void)
+{
+    WCHAR Path[MAX_PATH];
+    FILE *File;
+    if (!GetTableFile(Path) || (File = _wfopen(Path, L"w")) == NULL) return;
+    for (DWORD i = 0; i < TableCount; i++)
+        fwprintf(File, L"%u %u %u %u %ls\n", Table[i].nTaskID, Table[i].nModifiers, Table[i].nVirtKey,
+            Table[i].nEnableKey, Table[i].szEPID ? Table[i].szEPID : L"-");
+    fclose(File);
+}
+
+/* Reads the saved table back, as SaveTable wrote it. */
+static void LoadTable(void)
+{
+    WCHAR Path[MAX_PATH], EndpointID[256];
+    CTHOTKEY Entry = { 0 };
+    FILE *File;
+    if (!GetTableFile(Path) || (File = _wfopen(Path, L"r")) == NULL) return;
+    while (fwscanf(File, L"%u %u %u %u %255ls", &Entry.nTaskID, &Entry.nModifiers, &Entry.nVirtKey,
+        &Entry.nEnableKey, EndpointID) == 5)
+    {
+        Table = realloc(Table, (TableCount + 2) * sizeof(CTHOTKEY));
+        Entry.szEPID = wcscmp(EndpointID, L"-") == 0 ? NULL : _wcsdup(EndpointID);
+        Table[TableCount++] = Entry;
+    }
+    fclose(File);
+}
+
 static void FreeTable(void)
 {
     for (DWORD i = 0; i < TableCount; i++) free(Table[i].szEPID);
@@ -109,6 +152,7 @@ static HRESULT SetEntries(CTHOTKEYCOLLECTION *ACollection)
     }
     TableCount = ACollection->dwCount;
     RegisterAll();
+    SaveTable();
     for (DWORD i = 0; i < TableCount; i++)
     {
         ACollection->pCTHotkeyArray[i].nRunTimeUniqueTaskID = Table[i].nRunTimeUniqueTaskID;
@@ -133,6 +177,7 @@ static HRESULT UnbindEntries(const WCHAR *AEndpointID, UINT ATaskID)
     HRESULT Result = Kept < TableCount ? S_OK : S_FALSE;
     TableCount = Kept;
     RegisterAll();
+    SaveTable();
     return Result;
 }
 
@@ -179,6 +224,8 @@ static DWORD WINAPI MessageThreadProc(LPVOID AParam)
     WindowClass.lpszClassName = L"HKDetectHotkeyWindow";
     RegisterClassW(&WindowClass);
     MsgWindow = CreateWindowExW(0, WindowClass.lpszClassName, L"", 0, 0, 0, 0, 0, HWND_MESSAGE, NULL, WindowClass.hInstance, NULL);
+    LoadTable();
+    RegisterAll();
     SetEvent(WindowReady);
     while (GetMessageW(&Msg, NULL, 0, 0) > 0)
         DispatchMessageW(&Msg);
