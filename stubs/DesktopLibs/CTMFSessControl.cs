@@ -1,5 +1,6 @@
 // Stands in for the media-session library (CTMFSessControl): plays the file with WPF's MediaPlayer
-// (sound only; a video renderer is not rebuilt) and reports the session's events to the callback.
+// (sound only; a video renderer is not rebuilt) and reports the session's events to the callback. A
+// file that can't be opened or played ends the session (Ended), as the callers handle a failed one.
 
 using System;
 using System.Windows.Media;
@@ -37,6 +38,12 @@ namespace Meltazo
             SessionCallback = ACallback;
             Player = new MediaPlayer();
             Player.MediaEnded += (sender, e) => SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionEnded);
+            Player.MediaOpened += (sender, e) => SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionStarted);
+            Player.MediaFailed += (sender, e) =>
+            {
+                OpenFilename = null;
+                SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionEnded);
+            };
             OpenFilename = null;
             return true;
         }
@@ -57,18 +64,28 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// The file already open resumes where it was paused; another file is opened and played
-        /// from the start.
+        /// The file already open resumes where it was paused (Started at once); another file is
+        /// opened and played from the start, Started when it has opened, Ended when it can't be.
         /// </summary>
         public void CTMFPlayFile(string AFilename)
         {
-            if (AFilename != OpenFilename)
+            if (AFilename == OpenFilename)
+            {
+                Player.Play();
+                SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionStarted);
+                return;
+            }
+            try
             {
                 Player.Open(new Uri(AFilename));
-                OpenFilename = AFilename;
             }
+            catch (Exception)
+            {
+                SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionEnded);
+                return;
+            }
+            OpenFilename = AFilename;
             Player.Play();
-            SendMessage(CTMFSESSIONPROCMSG.CTMFSESSIONPROCMSG_MESessionStarted);
         }
 
         /// <summary>
