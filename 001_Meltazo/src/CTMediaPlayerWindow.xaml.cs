@@ -122,8 +122,9 @@ namespace Meltazo
                     else
                         Util.PrintDebug("CTMFSessLibrary initialization fail");
                 }
-                catch
+                catch (Exception e)
                 {
+                    Util.PrintDebug("CTMFSessLibrary initialization fail: " + e.Message);
                 }
             }
 
@@ -311,9 +312,11 @@ namespace Meltazo
             if (!HasInitialized || !ManualShow) Show();
             SetWindowSizeToZero(true);
             // Needed after a session was released on end or stop; it does nothing while the
-            // library reports it is already initialized.
-            InitializeSessCtrl();
-            CTMFSessCtrl.CTMFPlayFile(MediaFilename);
+            // library reports it is already initialized. Stop and Pause follow the result, and
+            // nothing is played without a session.
+            HasInitialized = InitializeSessCtrl() || CTMFSessCtrl.CTMFHasInitialize();
+            if (HasInitialized)
+                CTMFSessCtrl.CTMFPlayFile(MediaFilename);
         }
 
         public void Stop()

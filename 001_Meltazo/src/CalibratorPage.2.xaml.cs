@@ -62,9 +62,6 @@ namespace Meltazo
                 {
                     ((Image)sender).SetValue(Canvas.TopProperty, FLMinTop);
                     ((Image)sender).SetValue(Canvas.LeftProperty, FLMinLeft);
-                    // The in-range branch below uses Math.Round without a MidpointRounding. An
-                    // exact half therefore goes to the even digit here, while the other speakers
-                    // round halves away from zero.
                     lblFLDistance.Text = Convert.ToString(m_dMinDistance);
                 }
                 else
@@ -75,7 +72,7 @@ namespace Meltazo
                                             canvasTop + Top);
                     //Calculate the distance for new location in feet 
                     lblFLDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                            + (FLMinTop - (canvasTop + Top)) / 3 * .1, 1));
+                            + (FLMinTop - (canvasTop + Top)) / 3 * .1, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblFLDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblFLDistance.Text) > m_dMaxDistance)

@@ -303,7 +303,7 @@ namespace Meltazo
                     SLFloat = (float)Convert.ToDouble(lblSLDistance.Text);
 
                 float SRFloat;
-                if ((imgSpeakerMiddleLeft.Visibility == Visibility.Collapsed) || (lblSRDistance.Text == ""))
+                if ((imgSpeakerMiddleRight.Visibility == Visibility.Collapsed) || (lblSRDistance.Text == ""))
                     SRFloat = (float)-9999.0;
                 else
                     SRFloat = (float)Convert.ToDouble(lblSRDistance.Text);
@@ -356,10 +356,10 @@ namespace Meltazo
             if (RR == -9999) RR = highestDistance;
 
             // save values to registry, there is no need to save invalid distance
-            if (sender == lblFLDistance) MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyLongestDistance, highestDistance.ToString(CultureInfo.InvariantCulture.NumberFormat));
-            // Only the distance whose box raised the event is written. A missing speaker is stored
-            // as the longest distance, not as -9999, because the replacement above has already
-            // run. Invariant culture keeps the decimal point as "." whatever the user's locale.
+            MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyLongestDistance, highestDistance.ToString(CultureInfo.InvariantCulture.NumberFormat));
+            // The longest distance follows every change; of the speakers, only the distance whose
+            // box raised the event is written. A missing speaker is stored as the longest
+            // distance, not as -9999, because the replacement above has already run. Invariant culture keeps the decimal point as "." whatever the user's locale.
             if (sender == lblFLDistance) MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyFrontLeftDistance, FL.ToString(CultureInfo.InvariantCulture.NumberFormat));
             if (sender == lblFRDistance) MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyFrontRightDistance, FR.ToString(CultureInfo.InvariantCulture.NumberFormat));
             if (sender == lblFCtrDistance) MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyFrontCenterDistance, FCtr.ToString(CultureInfo.InvariantCulture.NumberFormat));

@@ -310,7 +310,8 @@ namespace Meltazo
 					changeButtonHighlightToNormal(sender);
 				}
 			}
-			ThreadMouseDownIncreaseDistance.Abort();
+			// Only this worker ends here; the field may already hold the thread of a newer press.
+			Thread.CurrentThread.Abort();
 		}
 	}
 }

@@ -29,6 +29,7 @@ namespace Meltazo
         {
             UpdateStatus = DownloadUpdateStatus.Unknown;
             btnDownload.Content = MeltazoUtil.GetResourceString("resStrDownload");
+            btnDownload.IsEnabled = true;
             lblMainTitle.Content = ACaption;
             tbMessage.Text = AMessageBoxText;
             lblDonwload.Content = AProgressTitle;

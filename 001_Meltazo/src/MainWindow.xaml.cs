@@ -749,7 +749,7 @@ namespace Meltazo
                 if (!isEnable)
                 {
                     // With controls disabled, the first tab is selected and the avatar is cleared.
-                    ProfileMgr.Avatar = "";
+                    if (ProfileMgr != null) ProfileMgr.Avatar = "";
                     if (CurrentPageIndex != MB5MenuTabIndex.Product)
                         btnTabProductV2.IsChecked = true;
                 }
@@ -770,7 +770,7 @@ namespace Meltazo
                 gridMenuTab.IsEnabled = isEnable;
                 if (!isEnable)
                 {
-                    ProfileMgr.Avatar = "";
+                    if (ProfileMgr != null) ProfileMgr.Avatar = "";
                     if (CurrentPageIndex != MB5MenuTabIndex.Profile)
                         btnTabProfile.IsChecked = true;
                 }
@@ -881,8 +881,8 @@ namespace Meltazo
             if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB)
             {
                 UpdateCurrentProfileName(MeltazoProfileStatusID.ProfileChanged);
-                // This handler is added on every initialization without being removed first. Each
-                // new initialization adds another subscription.
+                // Removed first, so initializing the device again keeps a single subscription.
+                ProfileMgr.MeltazoProfileStatusChanged -= new MeltazoProfileStatusChangedEventHandler<MeltazoProfileStatusID>(UpdateCurrentProfileName);
                 ProfileMgr.MeltazoProfileStatusChanged += new MeltazoProfileStatusChangedEventHandler<MeltazoProfileStatusID>(UpdateCurrentProfileName);
             }
         }
@@ -1887,19 +1887,22 @@ namespace Meltazo
             if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterAnalog)
             {
                 // For this product, volume changes go only to the profile tab page, index 0.
-                // Otherwise they are dropped.
-                if ((int)CurrentPageIndex == 0 && CurrentTabPage != null)
+                // Otherwise they are dropped. The page is read once, as the tab can change on the
+                // UI thread meanwhile.
+                ProfileMenuPage ProfilePage = CurrentTabPage as ProfileMenuPage;
+                if ((int)CurrentPageIndex == 0 && ProfilePage != null)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                        new AudioLibMasterVolumeCallbackFunction((CurrentTabPage as ProfileMenuPage).HandleAudLibVolumeCallback), AVolume, AMute);
+                        new AudioLibMasterVolumeCallbackFunction(ProfilePage.HandleAudLibVolumeCallback), AVolume, AMute);
                 }
             }
             else if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB)
             {
-                if (CurrentPageIndex == MB5MenuTabIndex.Product && CurrentTabPage != null)
+                ProductMenuPage ProductPage = CurrentTabPage as ProductMenuPage;
+                if (CurrentPageIndex == MB5MenuTabIndex.Product && ProductPage != null)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                        new AudioLibMasterVolumeCallbackFunction((CurrentTabPage as ProductMenuPage).HandleAudLibVolumeCallback), AVolume, AMute);
+                        new AudioLibMasterVolumeCallbackFunction(ProductPage.HandleAudLibVolumeCallback), AVolume, AMute);
                 }
             }
             else
@@ -2074,7 +2077,7 @@ namespace Meltazo
                         }
                     }
                     else
-                        UpdateMasterVolumeControls(MasterMute);
+                        UpdateMasterVolumeControls(ProductInfo.SupportWindowsMasterVolumeControl());
                 }
             }
 

@@ -100,9 +100,8 @@ namespace Meltazo
                     }
                 case 2://MALEFFECT_BIT_INTEGER_UNSIGNED:
                     {
-                        // Unsigned values are decoded as a signed int, so values of 2^31 and above
-                        // print as negative. For example bytes FF FF FF FF print "-1".
-                        return ConvertBytesToInt(AParamDetail.ParamValue).ToString();
+                        // The four bytes are read as unsigned, so bytes FF FF FF FF print "4294967295".
+                        return ((uint)ConvertBytesToInt(AParamDetail.ParamValue)).ToString();
                     }
                 case 0: // MALEFFECT_BIT_FLOAT:
                     {
@@ -166,7 +165,7 @@ namespace Meltazo
                 case MalConst.ProfileGroupMusic:
                     return MeltazoUtil.GetResourceString("resStrProfileMusic");
                 case MalConst.ProfileGroupCommunication:
-                    return MeltazoUtil.GetResourceString("resStrProfiles");
+                    return MeltazoUtil.GetResourceString("resStrProfileGroupCommunication");
             }
 
             return MeltazoUtil.GetResourceString("resStrUnknown");

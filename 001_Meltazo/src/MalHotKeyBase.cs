@@ -131,13 +131,14 @@ namespace Meltazo
         public void ReceiveCallback(string AEndpointID, HotKeyTask ATaskID)
         {
             string CLSID = MalLgcyLib.GetMeltazoCLSID(AEndpointID);
-            // Returns null when a new object fails to initialize, and the toggle cases then
-            // dereference it without a check.
+            // Returns null when a new object fails to initialize; the toggle cases then have no
+            // endpoint to change and do nothing.
             SoundCoreObject sndCoreCtrl = GetSoundCoreObject(CLSID, AEndpointID);
 
             switch (ATaskID)
             {
                 case HotKeyTask.ScoutModeOn:
+                    if (sndCoreCtrl != null)
                     {
                         bool Status;
                         sndCoreCtrl.GetParamBool(MeltazoControlID.ScoutModeOnOff, out Status);
@@ -146,6 +147,7 @@ namespace Meltazo
                     break;
                 
                 case HotKeyTask.SBX:
+                    if (sndCoreCtrl != null)
                     {
                         bool Status;
                         sndCoreCtrl.GetParamBool(MeltazoControlID.THXMasterOnOff, out Status);
@@ -154,6 +156,7 @@ namespace Meltazo
                     break;
                 
                 case HotKeyTask.VoiceFx:
+                    if (sndCoreCtrl != null)
                     {
                         bool Status;
                         sndCoreCtrl.GetParamBool(MeltazoControlID.MicVoiceFXEnable, out Status);
@@ -354,7 +357,11 @@ namespace Meltazo
                 else
                     RetVal = false;
             }
-            catch { }
+            catch
+            {
+                // A failed read leaves the list empty, as every other failure does.
+                AHKInfoList.Clear();
+            }
 
             return RetVal;
         }
@@ -397,8 +404,8 @@ namespace Meltazo
                 for (int i = 0; i < HotKeys.Length; i++)
                 {
                     // fDeleteOld is false because the memory is freshly allocated and holds no
-                    // earlier strings. The native strings allocated for szEPID are not released by
-                    // FreeHGlobal.
+                    // earlier strings. The native strings allocated for szEPID are released by
+                    // DestroyStructure before FreeHGlobal.
                     Marshal.StructureToPtr(HotKeys[i], pData, false);
                     pData = IntPtr.Add(pData, Marshal.SizeOf(HotKeys[i]));
                 }
@@ -444,7 +451,11 @@ namespace Meltazo
             // If the library replaced pCTHotkeyArray, the pointer freed here is the one it
             // returned, not the one allocated above.
             if (CTHStruct.pCTHotkeyArray != IntPtr.Zero)
+            {
+                for (int i = 0; i < HotKeys.Length; i++)
+                    Marshal.DestroyStructure(IntPtr.Add(CTHStruct.pCTHotkeyArray, i * Marshal.SizeOf(typeof(HKDetectLibrary.CTHOTKEY))), typeof(HKDetectLibrary.CTHOTKEY));
                 Marshal.FreeHGlobal(CTHStruct.pCTHotkeyArray);
+            }
 
             // Listeners are notified only after a successful set.
             if (RetVal)

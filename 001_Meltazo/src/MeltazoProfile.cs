@@ -1162,7 +1162,7 @@ namespace Meltazo
         public void ExportProfile(string AFilename)
         {
             if (!HasInitialized) return;
-            SaveProfileToXML(AFilename, Path.GetFileNameWithoutExtension(AFilename), false);
+            SaveProfileToXML(AFilename, Path.GetFileNameWithoutExtension(AFilename), true);
         }
 
         static XmlElement CreateChildTextNode(XmlDocument AxmlDoc, string ATitle, string AValue)
@@ -1484,12 +1484,12 @@ namespace Meltazo
             // it is not a device control.
             if (CheckColorThemeModified(AHashList)) return false;
 
-            if (AHashList.ContainsKey(strXMLScoutMode))
+            if (AHashList.ContainsKey(MeltazoControlID.ScoutModeOnOff))
             {
                 if (CheckIDModified(AHashList, MeltazoControlID.ScoutModeOnOff)) return false;
             }
 
-            if (AHashList.ContainsKey(strXMLSpkCfg))
+            if (AHashList.ContainsKey(MeltazoControlID.SpkConfig))
             {
                 if (CheckIDModified(AHashList, MeltazoControlID.SpkConfig)) return false;
             }

@@ -178,10 +178,14 @@ namespace Meltazo
 	    {
 	        if (AEnable)
 	        {
+                // Guarded like HandleAudLibVolumeCallback, so the values read from Windows are not
+                // written back.
+                bUpdateUI = true;
                 // Set volume
 	            csldrVolume.Value = (int)( AudioLibrary.GetWindowsPlaybackVolume() * 100 );
                 // Set mute
                 ckboxMute.IsChecked = AudioLibrary.GetWindowsPlaybackMute();
+                bUpdateUI = false;
             }
             else
             {

@@ -169,6 +169,7 @@ namespace Meltazo
                 // stream for its whole life, and the MemoryStream is disposed when this method
                 // returns.
                 Bitmap lImgDst = new Bitmap(lImgSrc);
+                lImgSrc.Dispose();
                 return lImgDst;
             }
         }
@@ -336,9 +337,9 @@ namespace Meltazo
 					int icount = 0;
 					for (int num = 0; num < fiList1.Length; num++)
 					{
-						// Skip hover variants. The test is on the full path, so any file whose
-						// path contains "over" anywhere is left out.
-						if (!fiList1[num].FullName.Contains("over"))
+						// Skip hover variants, whose file names contain "over". Only the name is
+						// tested, so a folder path holding "over" keeps its avatars.
+						if (!fiList1[num].Name.Contains("over"))
 						{
 							icount++;
 						}
@@ -350,7 +351,7 @@ namespace Meltazo
 					icount = 0;
 					for (int num = 0; num < fiList1.Length; num++)
 					{
-						if (!fiList1[num].FullName.Contains("over"))
+						if (!fiList1[num].Name.Contains("over"))
 						{
 							fiList[icount] = fiList1[num];
 							icount++;
@@ -415,7 +416,16 @@ namespace Meltazo
             Nullable<bool> result = openFileDlg.ShowDialog();
             if (result == true)
             {
-                Bitmap lOriginBitmap = new Bitmap(openFileDlg.FileName);
+                Bitmap lOriginBitmap;
+                try
+                {
+                    lOriginBitmap = new Bitmap(openFileDlg.FileName);
+                }
+                catch
+                {
+                    // A file that cannot be decoded as an image is not added, as in AddToAvatarList.
+                    return;
+                }
 
 				int width = lOriginBitmap.Width;
 				int height = lOriginBitmap.Height;
@@ -431,6 +441,8 @@ namespace Meltazo
 					squareHeight = height;
 
 				Bitmap resized = new Bitmap(lOriginBitmap, squareWidth, squareHeight);
+				// Disposing releases the lock on the chosen file.
+				lOriginBitmap.Dispose();
 
 				// Pixels outside the ellipse keep the background colour. The ellipse fills the
 				// whole bitmap, so a non-square image gives an oval.
@@ -475,6 +487,10 @@ namespace Meltazo
 			path.AddEllipse(0, 0, dstImage.Width, dstImage.Height);
 			g.SetClip(path);
 			g.DrawImage(srcImage, 0, 0);
+			g.Dispose();
+			path.Dispose();
+			// The caller replaces its bitmap with the result, so the source is released here.
+			srcImage.Dispose();
 
 			return dstImage;
 		}

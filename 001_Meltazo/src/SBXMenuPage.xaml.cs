@@ -532,7 +532,7 @@ namespace Meltazo
         #region Buttons
         private void btnVideoPlayStop_Click(object sender, RoutedEventArgs e)
         {
-            PlayVideo(!Playing);
+            PlayVideo(!VideoIsPlaying());
         }
 
         private void btnVideoPlayStop_MouseEnter(object sender, MouseEventArgs e)
@@ -620,6 +620,9 @@ namespace Meltazo
                     }
                     catch
                     {
+                        // Nothing plays, so the play buttons come back.
+                        btnTHXPlay.IsEnabled = true;
+                        btnDemoPlay.IsEnabled = true;
                         return;
                     }
                 }
@@ -629,13 +632,11 @@ namespace Meltazo
                     try
                     {
                         winCTMPlayer.UpdatePosition();
-                        // After an audio device removal, the current source must be reopened
-                        // before Play can succeed.
-                        if (bForceReopenUrl)
-                        {
-                            winCTMPlayer.OpenURL(THXDemoFilename);
-                            bForceReopenUrl = false;
-                        }
+                        // After an audio device removal the current source must be reopened
+                        // before Play can succeed, and the player may still hold an audio preview
+                        // clip, so the demo is opened again; reopening the open file resumes it.
+                        winCTMPlayer.OpenNewURL(THXDemoFilename);
+                        bForceReopenUrl = false;
 
                         winCTMPlayer.Play();
                     }
@@ -725,10 +726,10 @@ namespace Meltazo
 
         private bool VideoIsPlaying()
         {
-            // Playing state is inferred from btnDemoPlay being disabled. PlayVideo(true) disables
-            // it, and PlayVideo(false), PlaybackStopped, PlaybackPaused and MediaEnded re-enable
-            // it. Any new path that starts playback has to disable this button, or Unloaded and
-            // device removal will not stop the video.
+            // Playing state is inferred from btnDemoPlay being disabled. PlayVideo(true) and
+            // PlayAudio(true) disable it, and PlayVideo(false), PlayAudio(false), PlaybackStopped,
+            // PlaybackPaused and MediaEnded re-enable it. Any new path that starts playback has to
+            // disable this button, or Unloaded and device removal will not stop the video.
             return !btnDemoPlay.IsEnabled;
         }
         #endregion
@@ -765,9 +766,9 @@ namespace Meltazo
             }
             
             IInputElement Temp = Keyboard.FocusedElement;
+            ShowTHXEffect(sender, true);
             if (Temp != null && Temp != Keyboard.FocusedElement)
                 Temp.Focus();	// Keep Focus
-            ShowTHXEffect(sender, true);
 
         }
 
@@ -1155,6 +1156,9 @@ namespace Meltazo
                             winCTMPlayer.OpenNewURL(AudioFilePath);
                             bForceReopenUrl = false;
                         }
+                        // A clip counts as playing for VideoIsPlaying too, so unloading the page
+                        // or a device removal stops it.
+                        btnDemoPlay.IsEnabled = false;
                         winCTMPlayer.Play();
                     }
                     catch
@@ -1170,9 +1174,12 @@ namespace Meltazo
                     // The reference is dropped on stop, so the next PlayAudio fetches the player
                     // again and opens its own file through OpenNewURL. Without this, a later clip
                     // would replay whatever the player last opened, because a held player is
-                    // reopened only after device removal.
+                    // reopened only after device removal. The callback goes with it, as on
+                    // unload, so the next PlayAudio registers it once.
+                    winCTMPlayer.UnRegisterCTMediaPlayerCallback(CTMediaPlayerCallback);
                     winCTMPlayer = null;
                 }
+                btnDemoPlay.IsEnabled = true;
            }
         }
         #endregion

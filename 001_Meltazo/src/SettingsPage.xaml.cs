@@ -115,10 +115,13 @@ namespace Meltazo
             InitDialogSetting();
 
             // Every Image in the canvas gets handlers, including the highlights and imgHuman. Only
-            // the speaker images react in the handlers. Handlers are added on every Loaded, so
-            // reloading the page attaches them again.
+            // the speaker images react in the handlers. Handlers are removed before they are added
+            // on every Loaded, so reloading the page keeps one of each.
             foreach (System.Windows.Controls.Image image in CanvasSpeakerMoving.Children)
             {
+                image.PreviewMouseDown -= new MouseButtonEventHandler(MouseDown);
+                image.MouseEnter -= new MouseEventHandler(ImageMouseEnter);
+                image.MouseLeave -= new MouseEventHandler(ImageMouseLeave);
                 image.PreviewMouseDown += new MouseButtonEventHandler(MouseDown);
                 image.MouseEnter += new MouseEventHandler(ImageMouseEnter);
                 image.MouseLeave += new MouseEventHandler(ImageMouseLeave);
@@ -859,6 +862,13 @@ namespace Meltazo
             ctSpeakers.StopSpeakersTest();
             if (selectedItem != null)
             {
+                // Call7Point1VirtualHeadphone hides the crossover; every other layout shows it
+                // again where UpdateCrossvoerFreq does not hide it.
+                if (ProductInfo.GetMeltazoProductID() != MeltazoProductID.HunterUSB)
+                {
+                    txtFreqSetting.Visibility = Visibility.Visible;
+                    sliderFreq.Visibility = Visibility.Visible;
+                }
                 if ((uint)selectedItem.Tag == MeltazoConst.CONFIG_BUILDIN)
                 {
                     CallBuiltInSpeaker();
@@ -1146,8 +1156,8 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// The virtual 7.1 headphone layout hides the crossover slider and presets. Nothing later
-        /// on this page shows the slider again.
+        /// The virtual 7.1 headphone layout hides the crossover slider and presets. Choosing another
+        /// layout shows the slider again.
         /// </summary>
         private void Call7Point1VirtualHeadphone()
         {

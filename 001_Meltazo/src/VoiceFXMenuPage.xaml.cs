@@ -138,6 +138,7 @@ namespace Meltazo
                     case MeltazoControlID.MicVoiceFXModulation:
                     case MeltazoControlID.MicVoiceFXVariability:
                         UpdateVoiceFX();
+                        UpdateVoiceFXBands();
                         break;
                 }
                 bUpdateUI = false;
@@ -254,6 +255,7 @@ namespace Meltazo
         {
             MalCtrl.SetParamBool(MeltazoControlID.MicVoiceFXEnable, btnMicVoiceFX.IsChecked == true);
             EnableVoiceFXSaveButton();
+            EnableVoiceFXDeleteButton();
         }
 
         private void EnableVoiceFXSaveButton()
