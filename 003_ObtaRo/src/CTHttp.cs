@@ -93,19 +93,19 @@ namespace ObtaRo
 
             //  Compute the post data
 			String fmt = "email={0}&atv={1}&pdt={2}&prt1={3}&prt2={4}&lic1={5}&lic2={6}&lic3={7}&lic4={8}&lic5={9}";
-			// The values are inserted without URL encoding, so a value holding '&', '=' or '+'
-			// changes how the server splits the form fields.
+			// The values are URL-encoded, so a value holding '&', '=' or '+' stays inside its own
+			// form field.
 			_strPostData = String.Format(fmt, 
-                stActivationData.strEmailAddress,
-                stActivationData.strActivationKey,
-				stActivationData.strProductID,
-				stActivationData.strProtectionID1,
-                stActivationData.strProtectionID2,
-				stActivationData.strLicenceID1,
-				stActivationData.strLicenceID2,
-                stActivationData.strLicenceID3,
-                stActivationData.strLicenceID4,
-                stActivationData.strLicenceID5);
+                WebUtility.UrlEncode(stActivationData.strEmailAddress),
+                WebUtility.UrlEncode(stActivationData.strActivationKey),
+				WebUtility.UrlEncode(stActivationData.strProductID),
+				WebUtility.UrlEncode(stActivationData.strProtectionID1),
+                WebUtility.UrlEncode(stActivationData.strProtectionID2),
+				WebUtility.UrlEncode(stActivationData.strLicenceID1),
+				WebUtility.UrlEncode(stActivationData.strLicenceID2),
+                WebUtility.UrlEncode(stActivationData.strLicenceID3),
+                WebUtility.UrlEncode(stActivationData.strLicenceID4),
+                WebUtility.UrlEncode(stActivationData.strLicenceID5));
 			
 			HttpWebRequest request;
 			try
@@ -133,9 +133,6 @@ namespace ObtaRo
 			// or after the reads below.
 			_allDone.WaitOne(10000);                                                                //  Wait for the callbacks to complete
 
-			// This is read before the parse below, so an exception message stored for a -4 result
-			// is not returned through this parameter.
-			strErrExceptionMsg = _strErrExceptionMsg;
 			strRawResponse = _strPostResponse;
 			// An empty code means no complete err element was parsed. That covers a timeout, a
 			// response without err, and an err element with no text.
@@ -168,6 +165,8 @@ namespace ObtaRo
 					_strErrExceptionMsg = strMsg;
 				}
 			}
+			// Read after the parse, so the message stored for a -4 result is returned too.
+			strErrExceptionMsg = _strErrExceptionMsg;
 			//  write out Activation Response parameters
 			stActivationResponseRef.strLicenceKey1 = _strLicenceKey1;
 			stActivationResponseRef.strLicenceKey2 = _strLicenceKey2;
@@ -209,10 +208,11 @@ namespace ObtaRo
 			catch (Exception e)
 			{
 				String strMsg = e.ToString();
-				// Setting a code here keeps PostForm from returning -1, but nothing sets _allDone
-				// on this path, so the caller only returns after its full ten second wait.
+				// Setting a code here keeps PostForm from returning -1, and setting _allDone ends its
+				// wait at once.
 				_strErrCode = "-2";                         //  error code -2 for exceptions in HTTP processing
-				_strPostResponse = strMsg;
+				_strErrExceptionMsg = strMsg;
+				_allDone.Set();
 			}
 		}
 
