@@ -170,128 +170,128 @@ namespace Meltazo
                 // release.
                 if ((Image)sender == btnAddFLDistance)
                 {
-                    // A, topValue and leftValue are fields, so they keep the last step after this
+                    // SpeakerToMove, topValue and leftValue are fields, so they keep the last step after this
                     // handler returns.
-                    A = this.imgSpeakerFrontLeft;
+                    SpeakerToMove = this.imgSpeakerFrontLeft;
                     // Plus and minus for a speaker always use exactly opposite offsets. For
                     // example, FL plus (-3, -2) then FL minus (3, 2) returns the speaker to its
                     // starting point.
                     topValue = -3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractFLDistance)
                 {
-                    A = this.imgSpeakerFrontLeft;
+                    SpeakerToMove = this.imgSpeakerFrontLeft;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // The front right uses the same offsets as the front left, so both front speakers
                 // move the same way on the map for the same button.
                 if ((Image)sender == btnAddFRDistance)
                 {
-                    A = this.imgSpeakerFrontRight;
+                    SpeakerToMove = this.imgSpeakerFrontRight;
                     topValue = -3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractFRDistance)
                 {
-                    A = this.imgSpeakerFrontRight;
+                    SpeakerToMove = this.imgSpeakerFrontRight;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // The centre speaker moves only vertically, so leftValue is 0.
                 if ((Image)sender == btnAddFCtrDistance)
                 {
-                    A = this.imgSpeakerFrontCenter;
+                    SpeakerToMove = this.imgSpeakerFrontCenter;
                     topValue = -3;
                     leftValue = 0;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractFCtrDistance)
                 {
-                    A = this.imgSpeakerFrontCenter;
+                    SpeakerToMove = this.imgSpeakerFrontCenter;
                     topValue = 3;
                     leftValue = 0;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // Side speakers move only horizontally, in steps of 5.
                 if ((Image)sender == btnAddSLDistance)
                 {
-                    A = this.imgSpeakerMiddleLeft;
+                    SpeakerToMove = this.imgSpeakerMiddleLeft;
                     topValue = 0;
                     leftValue = -5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractSLDistance)
                 {
-                    A = this.imgSpeakerMiddleLeft;
+                    SpeakerToMove = this.imgSpeakerMiddleLeft;
                     topValue = 0;
                     leftValue = 5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // The right-side signs are the mirror of the left side: SL plus is -5 and SR plus
                 // is +5, so plus moves the two side speakers in opposite horizontal directions.
                 if ((Image)sender == btnAddSRDistance)
                 {
-                    A = this.imgSpeakerMiddleRight;
+                    SpeakerToMove = this.imgSpeakerMiddleRight;
                     topValue = 0;
                     leftValue = 5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractSRDistance)
                 {
-                    A = this.imgSpeakerMiddleRight;
+                    SpeakerToMove = this.imgSpeakerMiddleRight;
                     topValue = 0;
                     leftValue = -5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // The rear speakers reverse the front vertical sign, so plus moves them +3 on top
                 // while the front speakers move -3.
                 if ((Image)sender == btnAddRLDistance)
                 {
-                    A = this.imgSpeakerBackLeft;
+                    SpeakerToMove = this.imgSpeakerBackLeft;
                     topValue = 3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractRLDistance)
                 {
-                    A = this.imgSpeakerBackLeft;
+                    SpeakerToMove = this.imgSpeakerBackLeft;
                     topValue = -3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // RR mirrors RL horizontally: plus uses +2 here and -2 for RL.
                 if ((Image)sender == btnAddRRDistance)
                 {
-                    A = this.imgSpeakerBackRight;
+                    SpeakerToMove = this.imgSpeakerBackRight;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 if ((Image)sender == btnSubstractRRDistance)
                 {
-                    A = this.imgSpeakerBackRight;
+                    SpeakerToMove = this.imgSpeakerBackRight;
                     topValue = -3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
                 }
 
                 // Calibrated channel level

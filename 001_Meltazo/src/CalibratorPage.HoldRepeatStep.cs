@@ -138,112 +138,112 @@ namespace Meltazo
                 // Each Add/Substract pair below passes offsets that are exact negatives of each
                 // other, here -3 and -2 against 3 and 2. Keep a pair matched when changing one of
                 // them.
-                A = imgSpeakerFrontLeft;
+                SpeakerToMove = imgSpeakerFrontLeft;
                 topValue = -3;
                 leftValue = -2;
-                // A, topValue and leftValue are all assigned just before this call in every
+                // SpeakerToMove, topValue and leftValue are all assigned just before this call in every
                 // branch, so nothing left over from an earlier call reaches
                 // AllocateSpeakerToNewLocation from this chain.
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFLDistance)
             {
-                A = imgSpeakerFrontLeft;
+                SpeakerToMove = imgSpeakerFrontLeft;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddFRDistance)
             {
-                A = imgSpeakerFrontRight;
+                SpeakerToMove = imgSpeakerFrontRight;
                 topValue = -3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFRDistance)
             {
-                A = imgSpeakerFrontRight;
+                SpeakerToMove = imgSpeakerFrontRight;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddFCtrDistance)
             {
                 // The centre speaker passes a left offset of 0 in both directions, so only its top
                 // offset changes.
-                A = imgSpeakerFrontCenter;
+                SpeakerToMove = imgSpeakerFrontCenter;
                 topValue = -3;
                 leftValue = 0;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFCtrDistance)
             {
-                A = imgSpeakerFrontCenter;
+                SpeakerToMove = imgSpeakerFrontCenter;
                 topValue = 3;
                 leftValue = 0;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddSLDistance)
             {
                 // The side speakers pass a top offset of 0 and a left offset of five units per
                 // press.
-                A = imgSpeakerMiddleLeft;
+                SpeakerToMove = imgSpeakerMiddleLeft;
                 topValue = 0;
                 leftValue = -5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractSLDistance)
             {
-                A = imgSpeakerMiddleLeft;
+                SpeakerToMove = imgSpeakerMiddleLeft;
                 topValue = 0;
                 leftValue = 5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddSRDistance)
             {
                 // The right side has its signs reversed from the left side: Add passes +5 here
                 // against -5 for SL.
-                A = imgSpeakerMiddleRight;
+                SpeakerToMove = imgSpeakerMiddleRight;
                 topValue = 0;
                 leftValue = 5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractSRDistance)
             {
-                A = imgSpeakerMiddleRight;
+                SpeakerToMove = imgSpeakerMiddleRight;
                 topValue = 0;
                 leftValue = -5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddRLDistance)
             {
                 // For the rear speakers, Add passes a top offset of +3, the opposite vertical sign
                 // from the -3 the front speakers use.
-                A = imgSpeakerBackLeft;
+                SpeakerToMove = imgSpeakerBackLeft;
                 topValue = 3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractRLDistance)
             {
-                A = imgSpeakerBackLeft;
+                SpeakerToMove = imgSpeakerBackLeft;
                 topValue = -3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddRRDistance)
             {
-                A = imgSpeakerBackRight;
+                SpeakerToMove = imgSpeakerBackRight;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractRRDistance)
             {
-                A = imgSpeakerBackRight;
+                SpeakerToMove = imgSpeakerBackRight;
                 topValue = -3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SpeakerToMove, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddFLLevel)
             {

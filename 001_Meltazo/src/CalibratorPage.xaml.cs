@@ -113,7 +113,7 @@ namespace Meltazo
         public Thread LevelCallBackThread;
 
 
-        private System.Windows.Controls.Image A;
+        private System.Windows.Controls.Image SpeakerToMove;
 
         private bool isPlayPause = false;
         private bool isBtnContinuouslyPressed = false;

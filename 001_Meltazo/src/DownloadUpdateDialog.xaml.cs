@@ -32,7 +32,7 @@ namespace Meltazo
             btnDownload.IsEnabled = true;
             lblMainTitle.Content = ACaption;
             tbMessage.Text = AMessageBoxText;
-            lblDonwload.Content = AProgressTitle;
+            lblDownload.Content = AProgressTitle;
             // Hidden rather than Collapsed keeps the space reserved, so the height fitted to
             // content does not jump when progress appears.
             gridProgress.Visibility = Visibility.Hidden;
@@ -49,7 +49,7 @@ namespace Meltazo
             lblProgress.Content = APercentage.ToString() + "%";
             if (ACompleted)
             {
-                lblDonwload.Content = MeltazoUtil.GetResourceString("resStrDownloadCompleted");
+                lblDownload.Content = MeltazoUtil.GetResourceString("resStrDownloadCompleted");
                 btnDownload.Content = MeltazoUtil.GetResourceString("resStrInstall");
                 btnDownload.IsEnabled = true;
             }

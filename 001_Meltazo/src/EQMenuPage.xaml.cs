@@ -317,7 +317,7 @@ namespace Meltazo
                 // shown through Text, and SelectedIndex stays at -1.
                 if (tmpValue == 0)
                 {
-                    cboxEAXPresets.Text = MeltazoUtil.GetCustomPresentName();
+                    cboxEAXPresets.Text = MeltazoUtil.GetCustomPresetName();
                 }
                 else
                 {
@@ -587,12 +587,12 @@ namespace Meltazo
                 AComboBoxItemList.Add(tmpItem);
             }
         }
-        private void AddCustomComboBoxItem(List<ComboBoxItem> AComboBoxItemList, int APresentID, string AContent)
+        private void AddCustomComboBoxItem(List<ComboBoxItem> AComboBoxItemList, int APresetID, string AContent)
         {
             ComboBoxItem tmpItem = new ComboBoxItem();
             tmpItem.Foreground = MeltazoUtil.GetCustomPresetTextColor();
             tmpItem.Content = AContent;
-            tmpItem.Tag = APresentID;
+            tmpItem.Tag = APresetID;
             AComboBoxItemList.Add(tmpItem);
         }
         private void GetCurrentEqualizerPreset()
@@ -604,7 +604,7 @@ namespace Meltazo
                 // value is matched against the int Tag of each item.
                 if (tmpValue == 0)
                 {
-                    cboxEqualizer.Text = MeltazoUtil.GetCustomPresentName();
+                    cboxEqualizer.Text = MeltazoUtil.GetCustomPresetName();
                 }
                 else
                 {

@@ -240,8 +240,8 @@ namespace Meltazo
                 HotKeyObjectList[i].SelectedProfileIndex = comboIndex[i];
                 List<MeltazoProfileInfo> tempList = MalProfileMgr.GetProfileList();
                 string displayName = tempList[HotKeyObjectList[i].SelectedProfileIndex].DisplayName;
-                string hotKeyTast = HotKeyObjectList[i].HotKeyTastID.ToString();
-                MeltazoUtil.SetCurrentUserRegistryKey("",hotKeyTast,displayName);
+                string hotKeyTask = HotKeyObjectList[i].HotKeyTaskID.ToString();
+                MeltazoUtil.SetCurrentUserRegistryKey("",hotKeyTask,displayName);
             }
             List<HotKeyInfo> HotKeyList = new List<HotKeyInfo>();
             for (int i = 0; i < HotKeyObjectList.Count; i++)
@@ -264,7 +264,7 @@ namespace Meltazo
                         IsEnabled = (ckboxHotKeyEnable.IsChecked == true),
                         ModifierKey = HotKeyObjectList[i].HotKeyModifierKey,
                         VirtualKey = HotKeyObjectList[i].HotKeyVirtualKey,
-                        TaskID = HotKeyObjectList[i].HotKeyTastID,
+                        TaskID = HotKeyObjectList[i].HotKeyTaskID,
                     });
                 }
             }

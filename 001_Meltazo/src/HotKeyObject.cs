@@ -31,7 +31,7 @@ namespace Meltazo
 
         public int Index { get; set; }
 
-        public HotKeyTask HotKeyTastID
+        public HotKeyTask HotKeyTaskID
         {
             get { return hkInfo.TaskID; }
         }

@@ -849,9 +849,9 @@ namespace Meltazo
                 {
                     string ProfileSet = MeltazoUtil.GetCurrentUserRegistryKey(ProfileMgr.GetRegistryProfileKey(), "ProfileSet", "default");
                     if (ProfileSet.CompareTo("KratosS3") == 0)
-                        ProfileMgr.SetCutomizeProfileFolder("KratosS3");
+                        ProfileMgr.SetCustomizeProfileFolder("KratosS3");
                     else
-                        ProfileMgr.SetCutomizeProfileFolder("");
+                        ProfileMgr.SetCustomizeProfileFolder("");
                     ProfileMgr.LoadLastProfile(CTAudLib.HardwareID, CTAudLib.PlaybackEndpointID);
                 }
                 else
@@ -1104,7 +1104,7 @@ namespace Meltazo
                                     if (((MeltazoFeaturesObject)CurrentSelectedListBox.Items[i]).ID == CurrentPageID)
                                     {
                                         PageSelected = true;
-                                        SelectMalcomPage(CurrentPageID);
+                                        SelectMeltazoPage(CurrentPageID);
                                         CurrentSelectedListBox.SelectedIndex = i;
                                         break;
                                     }
@@ -1151,7 +1151,7 @@ namespace Meltazo
                         {
                             if (listboxDeviceFeatures.Items.Count > 0)
                             {
-                                SelectMalcomPage(((MeltazoFeaturesObject)listboxDeviceFeatures.Items[0]).ID);
+                                SelectMeltazoPage(((MeltazoFeaturesObject)listboxDeviceFeatures.Items[0]).ID);
                                 listboxDeviceFeatures.SelectedIndex = 0;
                                 PageSelected = true;
                             }
@@ -1179,7 +1179,7 @@ namespace Meltazo
                             }
                         }
                     }
-                    SelectMalcomPage(((MeltazoFeaturesObject)listboxFeatures.Items[SelIndex]).ID);
+                    SelectMeltazoPage(((MeltazoFeaturesObject)listboxFeatures.Items[SelIndex]).ID);
                     listboxFeatures.SelectedIndex = SelIndex;
                 }
             }
@@ -1754,12 +1754,12 @@ namespace Meltazo
                 return MeltazoPageList[(int)AID];
             return MeltazoPageList[(int)AID];
         }
-        private void SelectMalcomPage(MeltazoFeaturesID AID)
+        private void SelectMeltazoPage(MeltazoFeaturesID AID)
         {
             CurrentPageID = AID;
             MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
         }
-        private void AnimateToMalcomPage(MeltazoFeaturesID AID)
+        private void AnimateToMeltazoPage(MeltazoFeaturesID AID)
         {
             // Reselecting the current page does nothing, so no animation starts.
             if (CurrentPageID == AID) return;
@@ -1945,7 +1945,7 @@ namespace Meltazo
             bool RequireUpdateOfMicDefault = false;
             bool RequireUpdateOfStateActive = false;
             bool RequireUpdateOfStateNotPresent = false;
-            bool RequireCheckOfActivePlebackEndpoint = false;
+            bool RequireCheckOfActivePlaybackEndpoint = false;
             switch (ADeviceNotify)
             {
                 case MeltazoLegacy.CTREGISTERNOTIFYPROCMSG.CTREGISTERNOTIFYPROCMSG_DefaultDeviceChanged:
@@ -1960,7 +1960,7 @@ namespace Meltazo
                     {
                         RequireUpdateOfMicDefault = true;
                     }
-                    RequireCheckOfActivePlebackEndpoint = true;
+                    RequireCheckOfActivePlaybackEndpoint = true;
                     Util.PrintDebug("Default Device Changed:" + DeviceID);
                     break;
                 case MeltazoLegacy.CTREGISTERNOTIFYPROCMSG.CTREGISTERNOTIFYPROCMSG_DeviceAdded:
@@ -2103,7 +2103,7 @@ namespace Meltazo
             {
                 // The voice source list is refreshed for devices on the same adapter, except after
                 // a default-device change.
-                if (!RequireCheckOfActivePlebackEndpoint && CheckIfSameAdapterName(DeviceID))
+                if (!RequireCheckOfActivePlaybackEndpoint && CheckIfSameAdapterName(DeviceID))
                     UpdateMeltazoPageFeature(MeltazoControlID.MicVIPSourceSelect); // Voice Option
             }
         }
@@ -2262,7 +2262,7 @@ namespace Meltazo
                 UnselectPageGroup(true, false, true);
                 btnSpkSettings.SettingsSelected = (sender == listboxSpkFeatures);
                 btnMicSettings.SettingsSelected = (sender == listboxMicFeatures);
-                AnimateToMalcomPage(((MeltazoFeaturesObject)selListBox.SelectedItem).ID);
+                AnimateToMeltazoPage(((MeltazoFeaturesObject)selListBox.SelectedItem).ID);
             }
         }
         private void SelectMainButton(CTProfileButton AMainButton, bool AForceLoadPage, bool AAnimatePage)
@@ -2270,7 +2270,7 @@ namespace Meltazo
             // Selecting the current button again only reloads the page when asked.
             if (CurrentMainButton == AMainButton)
             {
-                if (AForceLoadPage) SelectMalcomPage(AMainButton.FeaturesID);
+                if (AForceLoadPage) SelectMeltazoPage(AMainButton.FeaturesID);
                 return;
             }
             // Get the settings selected button
@@ -2289,24 +2289,24 @@ namespace Meltazo
                 HideFeaturesListBox(OriginalSelectedMainButton);
 
                 if (AAnimatePage)
-                    AnimateToMalcomPage(AMainButton.FeaturesID);
+                    AnimateToMeltazoPage(AMainButton.FeaturesID);
                 else
-                    SelectMalcomPage(AMainButton.FeaturesID);
+                    SelectMeltazoPage(AMainButton.FeaturesID);
             }
         }
         private void SelectProductPage(bool AForceLoadPage, bool AAnimatePage)
         {
             if (btnDeviceInfo.CurrentSelected)
             {
-                if (AForceLoadPage) SelectMalcomPage(MeltazoFeaturesID.ProductPage);
+                if (AForceLoadPage) SelectMeltazoPage(MeltazoFeaturesID.ProductPage);
                 return;
             }
             UnselectPageGroup(true, true, false);
             btnDeviceInfo.CurrentSelected = true;
             if (AAnimatePage)
-                AnimateToMalcomPage(MeltazoFeaturesID.ProductPage);
+                AnimateToMeltazoPage(MeltazoFeaturesID.ProductPage);
             else
-                SelectMalcomPage(MeltazoFeaturesID.ProductPage);
+                SelectMeltazoPage(MeltazoFeaturesID.ProductPage);
         }
         private void UnselectPageGroup(bool AMainButton, bool AFeatureListBox, bool ADeviceButton)
         {
@@ -2624,7 +2624,7 @@ namespace Meltazo
         private void btnProfile_Click(object sender, RoutedEventArgs e)
         {
             listboxFeatures.SelectedIndex = -1;
-            AnimateToMalcomPage(MeltazoFeaturesID.Profile);
+            AnimateToMeltazoPage(MeltazoFeaturesID.Profile);
         }
         private void miOptions_Click(object sender, RoutedEventArgs e)
         {
@@ -2686,13 +2686,13 @@ namespace Meltazo
                 switch (rbtnSender.Name)
                 {
                     case "rbtnDemoTHX":
-                        AnimateToMalcomPage(MeltazoFeaturesID.THXDemoPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.THXDemoPage);
                         break;
                     case "rbtnDemoCrystalVoice":
-                        AnimateToMalcomPage(MeltazoFeaturesID.CrystalVoiceDemoPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.CrystalVoiceDemoPage);
                         break;
                     case "rbtnDemoSBGaming":
-                        AnimateToMalcomPage(MeltazoFeaturesID.SBGamingPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.SBGamingPage);
                         break;
                     default:
                         break;

@@ -89,9 +89,9 @@ namespace Meltazo
         /// Kept as a field so the garbage collector cannot collect the delegate while native code
         /// still holds its function pointer.
         /// </summary>
-        HKDetectLibrary.CTHotkeyCallback CTHotkeyCallbacProc;
+        HKDetectLibrary.CTHotkeyCallback CTHotkeyCallbackProc;
 
-        public static event HotKeyStatusChangedEventHandle HotKeyStatusChanged;
+        public static event HotKeyStatusChangedEventHandler HotKeyStatusChanged;
 
         /// <summary>
         /// Static, so the static Get/Set/Unbind helpers can see it; constructing a second HotKeyMgr
@@ -102,7 +102,7 @@ namespace Meltazo
         public HotKeyMgr()
         {
             SndCoreCtrlList = new List<SoundCoreObject>();
-            CTHotkeyCallbacProc = new HKDetectLibrary.CTHotkeyCallback(CTHotkeyCallbackFunc);
+            CTHotkeyCallbackProc = new HKDetectLibrary.CTHotkeyCallback(CTHotkeyCallbackFunc);
             // The callback delegate is created before initialization, because CTInitHotkey
             // registers it.
             CTHotKeyInitialized = InitializeCTHotkey();
@@ -501,7 +501,7 @@ namespace Meltazo
             {
                 // Any exception, for example the DLL being missing, means hotkeys stay disabled
                 // instead of the constructor failing.
-                return HKDetectLibrary.CTInitHotkey(ProductInfo.GetSupportedSoftwareFlag(), CTHotkeyCallbacProc, 0) == MalConst.S_OK;
+                return HKDetectLibrary.CTInitHotkey(ProductInfo.GetSupportedSoftwareFlag(), CTHotkeyCallbackProc, 0) == MalConst.S_OK;
             }
             catch
             {

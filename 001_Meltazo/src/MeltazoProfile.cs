@@ -255,7 +255,7 @@ namespace Meltazo
             ProfileSaveFolder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), SubFolder);
         }
 
-        public void SetCutomizeProfileFolder(string custFolder)
+        public void SetCustomizeProfileFolder(string custFolder)
         {
             strCustomizeProfile = custFolder;
         }
@@ -611,7 +611,7 @@ namespace Meltazo
         /// </summary>
         public string GetProfileDisplayName()
         {
-            string Displayname = MeltazoUtil.GetCustomPresentName();
+            string Displayname = MeltazoUtil.GetCustomPresetName();
             if (!HasModified && CurrentProfileFullName != "")
             {
                 if (!HasInitialized)
@@ -1240,8 +1240,8 @@ namespace Meltazo
                     // The hardware check is skipped for host profiles and for factory files,
                     // because those folders are already chosen per host or per device. A file with
                     // no device ID is treated as incompatible.
-                    if (!AHashList.Contains(KeyHardwareID) || !CheckCompatiblity((string)AHashList[KeyHardwareID])
-                        || (APromptError && AHashList.Contains(KeyVersion) && !CheckVersionCompatiblity((string)AHashList[KeyVersion])))
+                    if (!AHashList.Contains(KeyHardwareID) || !CheckCompatibility((string)AHashList[KeyHardwareID])
+                        || (APromptError && AHashList.Contains(KeyVersion) && !CheckVersionCompatibility((string)AHashList[KeyVersion])))
                     {
                         if (APromptError) MessageBox.Show(MeltazoUtil.GetResourceString("resStrErrProfileIncompatible"), App.AppTitle);
                         else Util.PrintDebug(MeltazoUtil.GetResourceString("resStrErrProfileIncompatible") + ": " + AFilename);
@@ -1261,7 +1261,7 @@ namespace Meltazo
             }
         }
 
-        private bool CheckCompatiblity(string ADeviceID)
+        private bool CheckCompatibility(string ADeviceID)
         {
             // USB devices must match the current hardware ID exactly, ignoring case. HDAUDIO and
             // PCI IDs are compared only up to their last "SUBSYS_", so a profile from the same
@@ -1276,7 +1276,7 @@ namespace Meltazo
             return true;
         }
 
-        private bool CheckVersionCompatiblity(string AVersion)
+        private bool CheckVersionCompatibility(string AVersion)
         {
             Version TestedProfile = new Version(AVersion);
             Version LatestProfile = new Version(CurrentXMLVersion);

@@ -75,7 +75,7 @@ namespace Meltazo
 
     public delegate void DownloadUpdateStatusChangedEvent(DownloadUpdateStatus AStatus);
 
-    public delegate void HotKeyStatusChangedEventHandle(string AEndpointID);
+    public delegate void HotKeyStatusChangedEventHandler(string AEndpointID);
 
     public enum MalCTMediaPlayerEventType
     {

@@ -371,7 +371,7 @@ namespace Meltazo
         /// The device's controls include no switch of its own for hearing the microphone, so this
         /// is always false and AID is Invalid.
         /// </summary>
-        public static bool CheckIfSoundcoreProprietryInputMonitoringSupported(string ARecordingEndpointID, ref MeltazoControlID AID)
+        public static bool CheckIfSoundcoreProprietaryInputMonitoringSupported(string ARecordingEndpointID, ref MeltazoControlID AID)
         {
             AID = MeltazoControlID.Invalid;
             return false;
@@ -440,7 +440,7 @@ namespace Meltazo
         /// <summary>
         /// The name shown when the values match no preset.
         /// </summary>
-        public static string GetCustomPresentName()
+        public static string GetCustomPresetName()
         {
             return GetResourceString("resStrCustom");
         }
@@ -560,7 +560,7 @@ namespace Meltazo
                     return;
                 }
             }
-            ACombo.Text = GetCustomPresentName();
+            ACombo.Text = GetCustomPresetName();
         }
 
         #endregion

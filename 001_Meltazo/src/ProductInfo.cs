@@ -420,11 +420,11 @@ namespace Meltazo
         /// <summary>
         /// Decided purely by hardware ID, independent of the loaded product.
         /// </summary>
-        public static bool IsU3B20Device(string AHardwardID)
+        public static bool IsU3B20Device(string AHardwareID)
         {
-            return (AHardwardID == ProductInfo.MalHWIDU2 ||
-                                AHardwardID == ProductInfo.MalHWIDU1 ||
-                                AHardwardID == ProductInfo.MalHWIDU3C);
+            return (AHardwareID == ProductInfo.MalHWIDU2 ||
+                                AHardwareID == ProductInfo.MalHWIDU1 ||
+                                AHardwareID == ProductInfo.MalHWIDU3C);
         }
 
         public static bool IsHeadsetProduct()

@@ -8,7 +8,7 @@ using System.Windows.Media.Media3D;
 
 namespace Meltazo
 {
-    #region ProductMenuPatije
+    #region ProductMenuPage
 
     public partial class ProductMenuPage : MeltazoPage
     {
@@ -97,7 +97,7 @@ namespace Meltazo
 	        // list inside an outer guarded update leaves that outer guard in place.
 	        Boolean bUpdate = bUpdateUI;
 	        bUpdateUI       = true;
-	        Cursor NewCursor = this.Cursor;
+	        Cursor OldCursor = this.Cursor;
 	        Mouse.OverrideCursor = Cursors.Wait;
 
 	        cmbDeviceList.Items.Clear();
@@ -126,7 +126,7 @@ namespace Meltazo
 
             // Restores the previous page cursor rather than clearing the override, and is skipped
             // if the device query throws.
-            Mouse.OverrideCursor = NewCursor;
+            Mouse.OverrideCursor = OldCursor;
             bUpdateUI = bUpdate;
         }
 

@@ -284,9 +284,9 @@ namespace Meltazo
         {
             // Despite the method name, PNG is used when the product uses PNG avatars. The quality
             // parameter of 100 applies to JPEG.
-            System.Drawing.Imaging.ImageCodecInfo lEncoderParams = GetEncoderInfo("image/jpeg");
+            System.Drawing.Imaging.ImageCodecInfo lEncoderInfo = GetEncoderInfo("image/jpeg");
             if (ProductInfo.IsUsePngForProfileAvatar())
-                lEncoderParams = GetEncoderInfo("image/png");
+                lEncoderInfo = GetEncoderInfo("image/png");
 
             System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
             System.Drawing.Imaging.EncoderParameter myEncoderParameter;
@@ -299,7 +299,7 @@ namespace Meltazo
             {
                 // Errors from saving are ignored. The result depends only on whether the file
                 // exists afterwards.
-                ABitmap.Save(AFilename, lEncoderParams, myEncoderParameters);
+                ABitmap.Save(AFilename, lEncoderInfo, myEncoderParameters);
             }
             catch
             {

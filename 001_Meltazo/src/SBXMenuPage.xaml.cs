@@ -383,12 +383,12 @@ namespace Meltazo
             // the slider unchanged.
             if (AID == MeltazoControlID.THXSurroundValue)
             {
-                double HukVal;
-                if (MalCtrl.GetParamDouble(MeltazoControlID.THXSurroundValue, out HukVal))
+                double ParamVal;
+                if (MalCtrl.GetParamDouble(MeltazoControlID.THXSurroundValue, out ParamVal))
                 {
                     // The stored value is a fraction and the slider works in whole percent. For
                     // example 0.456 becomes 45.6, which rounds to 46.
-                    int Val = (int)(Math.Round(HukVal * 100));
+                    int Val = (int)(Math.Round(ParamVal * 100));
                     csldrSurround.Value = Val;
                     EffectWindow.SetSurroundLevel(Val);
                 }
@@ -409,10 +409,10 @@ namespace Meltazo
                     MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 imgCrystalizerBkg.IsEnabled = ckboxTHXCrystallizer.IsChecked == true;
 
-                double HukVal;
-                if (MalCtrl.GetParamDouble(MeltazoControlID.THXCrystalValue, out HukVal))
+                double ParamVal;
+                if (MalCtrl.GetParamDouble(MeltazoControlID.THXCrystalValue, out ParamVal))
                 {
-                    int Val = (int)(Math.Round(HukVal * 100));
+                    int Val = (int)(Math.Round(ParamVal * 100));
                     csldrCrystallizer.Value = Val;
                     EffectWindow.SetCrystalizerLevel(Val);
                 }
@@ -433,14 +433,14 @@ namespace Meltazo
                     MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 imgBassBkg.IsEnabled = ckboxTHXBass.IsChecked == true;
 
-                double HukVal;
-                if (MalCtrl.GetParamDouble(MeltazoControlID.THXBassValue, out HukVal))
+                double ParamVal;
+                if (MalCtrl.GetParamDouble(MeltazoControlID.THXBassValue, out ParamVal))
                 {
                     // Bass is stored and shown without the ×100 scaling the other effects use. A
                     // stored 35.7 truncates to a slider value of 35, while the effect window gets
                     // the unrounded 35.7.
-                    csldrBass.Value = (int)HukVal;
-                    EffectWindow.SetXbassLevel(HukVal);
+                    csldrBass.Value = (int)ParamVal;
+                    EffectWindow.SetXbassLevel(ParamVal);
                 }
                 else
                     csldrBass.Value = 0;
@@ -460,10 +460,10 @@ namespace Meltazo
                     MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 imgDlgPlusBkg.IsEnabled = ckboxTHXDialogPlus.IsChecked == true;
 
-                double HukVal;
-                if (MalCtrl.GetParamDouble(MeltazoControlID.THXDlgPlusValue, out HukVal))
+                double ParamVal;
+                if (MalCtrl.GetParamDouble(MeltazoControlID.THXDlgPlusValue, out ParamVal))
                 {
-                    int Val = (int)(Math.Round(HukVal * 100));
+                    int Val = (int)(Math.Round(ParamVal * 100));
                     csldrDialogPlus.Value = Val;
                     EffectWindow.SetDialogPlusLevel(Val);
                 }
@@ -806,26 +806,26 @@ namespace Meltazo
         {
             if (AShow == true)
             {
-                THXEffectControl.THXEffectMode EfectMode;
+                THXEffectControl.THXEffectMode EffectMode;
                 if (sender == csldrSurround || sender == ckboxTHXSurround ||
                     sender == gridTHXSurround || sender == imgSurroundBkg || sender == txtTHXSurround)
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectSurround;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectSurround;
                 else if (sender == csldrCrystallizer || sender == ckboxTHXCrystallizer ||
                     sender == gridTHXCrystalizer || sender == imgCrystalizerBkg || sender == txtTHXCrystallizer)
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectCrystalizer;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectCrystalizer;
                 else if (sender == csldrBass || sender == ckboxTHXBass ||
                     sender == gridTHXBass || sender == imgBassBkg || sender == txtTHXBass)
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectBass;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectBass;
                 else if (sender == csldrDialogPlus || sender == ckboxTHXDialogPlus || sender == gridTHXDialogPlus ||
                     sender == imgDlgPlusBkg || sender == txtTHXDialogPlus)
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectDialogPlus;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectDialogPlus;
                 else if (sender == csldrSmartVolume || sender == ckboxTHXSmartVolume || sender == gridTHXSmartVolume ||
                     sender == imgSmrtVolBkg || sender == txtTHXSmartVolume ||
                     sender == rbtnTHXSVNormal || sender == rbtnTHXSVLoud || sender == rbtnTHXSVNight ||
                     sender == gridTHXSVMode || sender == imgTHXSVModeBkgnd)
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectSmartVolume;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectSmartVolume;
                 else
-                    EfectMode = THXEffectControl.THXEffectMode.THXEffectSurround;
+                    EffectMode = THXEffectControl.THXEffectMode.THXEffectSurround;
 
                 // Update THX Effect position
                 Point pt = gridTHXDemo.TranslatePoint(new Point(0, 0),
@@ -838,7 +838,7 @@ namespace Meltazo
                 EffectWindow.SetWindowPosition(pt.X, pt.Y);
 
                 // Show THX Effect
-                EffectWindow.ShowWithTHXEffect(EfectMode);
+                EffectWindow.ShowWithTHXEffect(EffectMode);
 
                 // The page storyboard runs alongside the separate window's own show or hide
                 // animation.
@@ -964,8 +964,8 @@ namespace Meltazo
         #region Radio button
         private void rbtnTHXSVMode_Click(object sender, RoutedEventArgs e)
         {
-            uint HukVal;
-            if (MalCtrl.GetParamInt(MeltazoControlID.THXSmrtVolMode, out HukVal))
+            uint ParamVal;
+            if (MalCtrl.GetParamInt(MeltazoControlID.THXSmrtVolMode, out ParamVal))
             {
                 THX_DynamX_SVM_MODE Tmp;
                 if (rbtnTHXSVLoud.IsChecked == true)
@@ -987,7 +987,7 @@ namespace Meltazo
 
                 // The mode is written only when it differs from the stored one. Clicking the radio
                 // button that is already selected therefore sends nothing to MalCtrl.
-                if ((uint)Tmp != HukVal)
+                if ((uint)Tmp != ParamVal)
                 {
                     MalCtrl.SetParamInt(MeltazoControlID.THXSmrtVolMode, (uint)Tmp);
                 }

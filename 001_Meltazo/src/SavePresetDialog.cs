@@ -16,7 +16,7 @@ namespace Meltazo
         /// 0 means no length limit; both the OK check and the live warning skip the test then.
         /// </summary>
         private int MaxCharLength = 0;
-        private char[] InvalideChars = null;
+        private char[] InvalidChars = null;
 
         public SavePresetDialog()
         {
@@ -31,7 +31,7 @@ namespace Meltazo
         public bool ShowAsSaveDialog(int AMaxLength, char[] AInvalidChars, ref String ANewName)
         {
             MaxCharLength = AMaxLength;
-            InvalideChars = AInvalidChars;
+            InvalidChars = AInvalidChars;
             // The same warning text is used for the inline hint and for the message box shown on
             // OK.
             txtPresetNameWarning.Text = String.Format(MeltazoUtil.GetResourceString("resStrPresetNameWarning"), MaxCharLength);
@@ -59,9 +59,9 @@ namespace Meltazo
             string SaveName = GetSaveName();
             // Invalid characters are checked before length, so a name that is both too long and
             // invalid gets only the invalid-character message.
-            if (InvalideChars != null && SaveName.IndexOfAny(InvalideChars) >= 0)
+            if (InvalidChars != null && SaveName.IndexOfAny(InvalidChars) >= 0)
             {
-                MessageBox.Show(String.Format(MeltazoUtil.GetResourceString("resStrPresetNameInvalidWarning"), ConvertCharArrayToStr(InvalideChars)), App.AppTitle);
+                MessageBox.Show(String.Format(MeltazoUtil.GetResourceString("resStrPresetNameInvalidWarning"), ConvertCharArrayToStr(InvalidChars)), App.AppTitle);
                 tboxSaveName.Focus();
             }
             else if ((MaxCharLength > 0) && (SaveName.Length > MaxCharLength))

@@ -35,7 +35,7 @@ namespace Meltazo
             // Subscribes to a static event, so this page stays referenced for as long as HotKeyMgr
             // exists. The handler redraws the hotkey list whenever either current endpoint
             // changes.
-            HotKeyMgr.HotKeyStatusChanged += OnHotKeytatusChangeCallback;
+            HotKeyMgr.HotKeyStatusChanged += OnHotKeyStatusChangeCallback;
 
             tboxScoutTitle.Text = tboxScoutTitle.Text.ToUpper();
         }
@@ -137,7 +137,7 @@ namespace Meltazo
 
         #endregion
 
-        #region Utility - Localization
+        #region Scout Mode - Hot Key
         private Boolean ConfigureScoutHotKey()
         {
             Boolean result = false;
@@ -341,7 +341,7 @@ namespace Meltazo
             ConfigureScoutHotKey();
         }
 
-        private void OnHotKeytatusChangeCallback(String AEndpointID)
+        private void OnHotKeyStatusChangeCallback(String AEndpointID)
         {
             // Events for other endpoints are ignored. The list itself is always read for the
             // playback endpoint, even when the recording endpoint triggered the refresh.

@@ -27,7 +27,7 @@ namespace Meltazo
         private MeltazoControl MeltazoCtrl = null;
         private CTSpeakers ctSpeakers = null;
 		private MainWindow mainWin = null;
-        private bool IsCrossvoerFreqUpdating = false;
+        private bool IsCrossoverFreqUpdating = false;
         private Thread StopMusicThread;
         private Thread TestRoundSpeakerThread;
         private bool PlayFL = false, PlayFR = false, PlayFCtr = false, PlaySL = false, PlaySR = false, PlayRL = false, PlayRR = false, PlaySubWoofer = false;
@@ -81,7 +81,7 @@ namespace Meltazo
                     break;
                 case MeltazoControlID.THXBassFreqValue:
                 case MeltazoControlID.SpkSwfMgtFreqValue:
-                    UpdateCrossvoerFreq();
+                    UpdateCrossoverFreq();
                     break;
                 case MeltazoControlID.SpkConfig:
                 {
@@ -587,7 +587,7 @@ namespace Meltazo
         private void InitDialogSetting()
         {
             UpdateSpkConfigList();
-            UpdateCrossvoerFreq();
+            UpdateCrossoverFreq();
         }
 
         /// <summary>
@@ -669,7 +669,7 @@ namespace Meltazo
         /// management. When both exist, the bass management value and enable state win because they
         /// are applied last.
         /// </summary>
-        private void UpdateCrossvoerFreq()
+        private void UpdateCrossoverFreq()
         {
             if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB)
             {
@@ -680,7 +680,7 @@ namespace Meltazo
             {
                 // This guard makes the slider ValueChanged handler ignore the values set here, so
                 // refreshing does not write them back to the device.
-                IsCrossvoerFreqUpdating = true;
+                IsCrossoverFreqUpdating = true;
 
                 // Refresh Crossover Frequency of SBX Pro Studio
                 bool isSBXProStudioEnable;
@@ -741,7 +741,7 @@ namespace Meltazo
                 }
                 // If any call above throws, this flag stays true and slider moves stop reaching
                 // the device.
-                IsCrossvoerFreqUpdating = false;
+                IsCrossoverFreqUpdating = false;
             }
         }
 
@@ -839,12 +839,12 @@ namespace Meltazo
             uint speakerConfig = GetCurrentSpeakerConfig();
             if (speakerConfig != MeltazoConst.CONFIG_NULL)
             {
-                // The config is written before UpdateCrossvoerFreq so that the slider enable state
+                // The config is written before UpdateCrossoverFreq so that the slider enable state
                 // reflects the new layout.
                 MeltazoCtrl.SetParamInt(MeltazoControlID.SpkConfig, speakerConfig);
             }
 
-            UpdateCrossvoerFreq();
+            UpdateCrossoverFreq();
 
             ComboBoxItem selectedItem = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
             // Clearing the preset list fires cboxPick_SelectionChanged. There the empty Text check
@@ -863,7 +863,7 @@ namespace Meltazo
             if (selectedItem != null)
             {
                 // Call7Point1VirtualHeadphone hides the crossover; every other layout shows it
-                // again where UpdateCrossvoerFreq does not hide it.
+                // again where UpdateCrossoverFreq does not hide it.
                 if (ProductInfo.GetMeltazoProductID() != MeltazoProductID.HunterUSB)
                 {
                     txtFreqSetting.Visibility = Visibility.Visible;
@@ -1009,7 +1009,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 6);
             txtPick.Visibility = Visibility.Collapsed;
             cboxPick.Visibility = Visibility.Collapsed;
-            DetermineToOrNorToDisplayBassManagement();
+            DetermineToOrNotToDisplayBassManagement();
         }
 
         private void CallQuadraphonicSpeaker()
@@ -1021,14 +1021,14 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 6);
             txtPick.Visibility = Visibility.Collapsed;
             cboxPick.Visibility = Visibility.Collapsed;
-            DetermineToOrNorToDisplayBassManagement();
+            DetermineToOrNotToDisplayBassManagement();
         }
 
         /// <summary>
         /// Bass controls are shown only when the device answers a SpkSwfMgtEnable read, whatever
         /// value it returns.
         /// </summary>
-        private void DetermineToOrNorToDisplayBassManagement()
+        private void DetermineToOrNotToDisplayBassManagement()
         {
             if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB)
             {
@@ -1068,7 +1068,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 11);
             txtPick.Visibility = Visibility.Visible;
             cboxPick.Visibility = Visibility.Visible;
-            DetermineToOrNorToDisplayBassManagement(); 
+            DetermineToOrNotToDisplayBassManagement(); 
             // The list is passed in to be filled. It is not cleared here, so its contents depend
             // on what GetSpkEnhancementList does with an existing list.
             if (MeltazoCtrl.GetSpkEnhancementList(MeltazoControlID.SpkEnumSpkEnhancementPreset, mSpkEnhancementList, MeltazoConst.CONFIG_HEADPHONE))
@@ -1169,7 +1169,7 @@ namespace Meltazo
             imgHeadphones.Visibility = Visibility.Collapsed;
             txtPick.Visibility = Visibility.Collapsed;
             cboxPick.Visibility = Visibility.Collapsed;
-            DetermineToOrNorToDisplayBassManagement(); 
+            DetermineToOrNotToDisplayBassManagement(); 
         }
         
         /// <summary>
@@ -1234,7 +1234,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 11);
             txtPick.Visibility = Visibility.Visible;
             cboxPick.Visibility = Visibility.Visible;
-            DetermineToOrNorToDisplayBassManagement(); 
+            DetermineToOrNotToDisplayBassManagement(); 
             if (MeltazoCtrl.GetSpkEnhancementList(MeltazoControlID.SpkEnumSpkEnhancementPreset, mSpkEnhancementList, MeltazoConst.CONFIG_STEREO))
             {
                 if (mSpkEnhancementList.Count == 0)
@@ -1311,7 +1311,7 @@ namespace Meltazo
         /// </summary>
         private void sliderFreq_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (IsCrossvoerFreqUpdating == false)
+            if (IsCrossoverFreqUpdating == false)
             {
                 bool isSBXProStudioAttach = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
                 bool isBassManagementAttach = MeltazoUtil.ValidateFeature(MeltazoControlID.SpkSwfMgtEnable);

@@ -28,14 +28,14 @@ namespace Meltazo
         private Boolean IsAECEnable = false;
         private Boolean IsHWInputMonitoringEnable = false;
         private Boolean IsSWInputMonitoringEnable = false;
-        private Boolean IsProprietryInputMonitoringEnable = false;
+        private Boolean IsProprietaryInputMonitoringEnable = false;
         private Guid guidHWInputMonitoring = Guid.NewGuid();
         private IntPtr HWInputMonitoringMuteHandle = IntPtr.Zero;
         private IntPtr HWInputMonitoringVolumeHandle = IntPtr.Zero;
         private IntPtr OutputVolumeOfAudioInputEndpointChangeHandle = IntPtr.Zero;
         private IntPtr OutputMuteOfAudioInputEndpointChangeHandle = IntPtr.Zero;
         private String SWInputMonitoringEncoderGuidStr = "";
-        private MeltazoControlID ProprietryInputMonitorID = MeltazoControlID.Invalid;
+        private MeltazoControlID ProprietaryInputMonitorID = MeltazoControlID.Invalid;
 
 
         private CTVSlider[] VSlider = new CTVSlider[8];
@@ -178,7 +178,7 @@ namespace Meltazo
 
                 // GUI
                 VSlider[0] = sldrPitch;
-                VSlider[1] = sldrFormats;
+                VSlider[1] = sldrFormants;
                 VSlider[2] = sldrF1;
                 VSlider[3] = sldrF2;
                 VSlider[4] = sldrF3;
@@ -199,8 +199,8 @@ namespace Meltazo
                 for (int i = 0; i < CID.Length; i++)
                 {
                     Double AStepValue;
-                    UInt32 AId;
-                    MalCtrl.GetParamInfoRange(CID[i], out ADefValue[i], out AMinValue[i], out AMaxValue[i], out AStepValue, out AId);
+                    UInt32 AAttribute;
+                    MalCtrl.GetParamInfoRange(CID[i], out ADefValue[i], out AMinValue[i], out AMaxValue[i], out AStepValue, out AAttribute);
                     // The sliders always use 0..100. The device range for each parameter is kept
                     // in AMinValue and AMaxValue and converted on every read and write.
                     VSlider[i].MinValue = 0.0;
@@ -234,7 +234,7 @@ namespace Meltazo
             // Saves and restores the caller's flag instead of clearing it, because UpdateControls
             // and UpdateFeature call this while already holding bUpdateUI true, and clearing it
             // here would reopen their guard early.
-            Boolean Ab = bUpdateUI;
+            Boolean bUpdate = bUpdateUI;
             bUpdateUI = true;
             if (gridMicVoiceFX.IsEnabled)
             {
@@ -248,7 +248,7 @@ namespace Meltazo
                     VSlider[i].Value = (ACurValue - AMinValue[i]) * 100.0 / (AMaxValue[i] - AMinValue[i]);
                 }
             }
-            bUpdateUI = Ab;
+            bUpdateUI = bUpdate;
         }
 
         private void btnMicVoiceFX_Click(object sender, RoutedEventArgs e)
@@ -454,7 +454,7 @@ namespace Meltazo
         private void TempTurnOffInputMonitoring(Boolean AMicTestStart)
         {
             TurnOffHardwareInputMonitoring(AMicTestStart);
-            TurnOffProprietryInputMonitoring(AMicTestStart);
+            TurnOffProprietaryInputMonitoring(AMicTestStart);
         }
 
         private void TurnOffHardwareInputMonitoring(Boolean AMicTestStart)
@@ -497,40 +497,40 @@ namespace Meltazo
             }
         }
 
-        private void TurnOffProprietryInputMonitoring(Boolean AMicTestStart)
+        private void TurnOffProprietaryInputMonitoring(Boolean AMicTestStart)
         {
             if (AMicTestStart)
             {
-                if (MeltazoUtil.CheckIfSoundcoreProprietryInputMonitoringSupported(CurrentRecordingEndptID, ref ProprietryInputMonitorID))
+                if (MeltazoUtil.CheckIfSoundcoreProprietaryInputMonitoringSupported(CurrentRecordingEndptID, ref ProprietaryInputMonitorID))
                 {
                     Util.PrintDebug("Check proprietry input monitoring");
                     UInt32 enable;
-                    if (MalCtrl.GetParamInt(ProprietryInputMonitorID, out enable))
+                    if (MalCtrl.GetParamInt(ProprietaryInputMonitorID, out enable))
                     {
                         // Only a value of exactly 1 counts as enabled. Only when it was enabled is
                         // it switched off and later switched back on.
-                        IsProprietryInputMonitoringEnable = (enable == 1);
-                        if (IsProprietryInputMonitoringEnable)
+                        IsProprietaryInputMonitoringEnable = (enable == 1);
+                        if (IsProprietaryInputMonitoringEnable)
                         {
-                            MalCtrl.SetParamInt(ProprietryInputMonitorID, 0 /*disable*/);
+                            MalCtrl.SetParamInt(ProprietaryInputMonitorID, 0 /*disable*/);
                         }
                     }
                     else
-                        IsProprietryInputMonitoringEnable = false;
+                        IsProprietaryInputMonitoringEnable = false;
                 }
                 else
-                    IsProprietryInputMonitoringEnable = false;
+                    IsProprietaryInputMonitoringEnable = false;
             }
             else
             {
-                if (IsProprietryInputMonitoringEnable)
+                if (IsProprietaryInputMonitoringEnable)
                 {
-                    IsProprietryInputMonitoringEnable = false;
-                    // ProprietryInputMonitorID is filled in by the support check when the test
+                    IsProprietaryInputMonitoringEnable = false;
+                    // ProprietaryInputMonitorID is filled in by the support check when the test
                     // starts. If that check never found one, the ID stays Invalid and nothing is
                     // restored.
-                    if (ProprietryInputMonitorID != MeltazoControlID.Invalid)
-                        MalCtrl.SetParamInt(ProprietryInputMonitorID, 1 /*enable*/);
+                    if (ProprietaryInputMonitorID != MeltazoControlID.Invalid)
+                        MalCtrl.SetParamInt(ProprietaryInputMonitorID, 1 /*enable*/);
                 }
             }
         }
