@@ -32,7 +32,7 @@ namespace Meltazo
             if (CTMediaPlayerWin != null)
             {
                 CTMediaPlayerWin.Close();
-                CTMediaPlayerWin = null; ;
+                CTMediaPlayerWin = null;
             }
         }
 

@@ -127,38 +127,38 @@ namespace Meltazo
             MeltazoCtrl.GetParamInt(MeltazoControlID.SpkConfig, out u);
             // The first two values show only the front pair. The woofer distance label is never
             // toggled here, so it keeps whatever visibility it had.
-            if (u == 12291 || u == 2147483648)
+            if (u == MeltazoConst.CONFIG_STEREO || u == MeltazoConst.CONFIG_HEADPHONE)
             {
                 lblFLDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
                 lblFRDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
             }
-            else if (u == 208947 ||
+            else if (u == MeltazoConst.CONFIG_QUADRAPHONIC ||
     u == 1077511 ||
     u == 258111 ||
-    u == 6354447 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_5POINT1 ||
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblFLDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
                 lblFRDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
             }
             // These checks are independent ifs, not else-ifs, so one config value can turn on
-            // several groups. For example, 6551103 turns on front, center, side and rear labels,
-            // while 208947 turns on front and rear but no center.
+            // several groups. For example, CONFIG_7POINT1 turns on front, center, side and rear labels,
+            // while CONFIG_QUADRAPHONIC turns on front and rear but no center.
             if (u == 1077511 ||
     u == 258111 ||
-    u == 6354447 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_5POINT1 ||
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblFCtrDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
             }
-            if (u == 6354447 || u == 6551103)
+            if (u == MeltazoConst.CONFIG_5POINT1 || u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblSLDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
                 lblSRDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
             }
-            if (u == 208947 ||
+            if (u == MeltazoConst.CONFIG_QUADRAPHONIC ||
     u == 258111 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblRLDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
                 lblRRDistanceInFeet.Visibility = System.Windows.Visibility.Visible;
@@ -188,35 +188,35 @@ namespace Meltazo
             // different set of speakers.
             uint u;
             MeltazoCtrl.GetParamInt(MeltazoControlID.SpkConfig, out u);
-            if (u == 12291 || u == 2147483648)
+            if (u == MeltazoConst.CONFIG_STEREO || u == MeltazoConst.CONFIG_HEADPHONE)
             {
                 lblFLDistance.Visibility = System.Windows.Visibility.Visible;
                 lblFRDistance.Visibility = System.Windows.Visibility.Visible;
             }
-            else if (u == 208947 ||
+            else if (u == MeltazoConst.CONFIG_QUADRAPHONIC ||
     u == 1077511 ||
     u == 258111 ||
-    u == 6354447 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_5POINT1 ||
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblFLDistance.Visibility = System.Windows.Visibility.Visible;
                 lblFRDistance.Visibility = System.Windows.Visibility.Visible;
             }
             if (u == 1077511 ||
     u == 258111 ||
-    u == 6354447 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_5POINT1 ||
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblFCtrDistance.Visibility = System.Windows.Visibility.Visible;
             }
-            if (u == 6354447 || u == 6551103)
+            if (u == MeltazoConst.CONFIG_5POINT1 || u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblSLDistance.Visibility = System.Windows.Visibility.Visible;
                 lblSRDistance.Visibility = System.Windows.Visibility.Visible;
             }
-            if (u == 208947 ||
+            if (u == MeltazoConst.CONFIG_QUADRAPHONIC ||
     u == 258111 ||
-    u == 6551103)
+    u == MeltazoConst.CONFIG_7POINT1)
             {
                 lblRLDistance.Visibility = System.Windows.Visibility.Visible;
                 lblRRDistance.Visibility = System.Windows.Visibility.Visible;

@@ -72,7 +72,7 @@ namespace Meltazo
                                             canvasTop + Top);
                     //Calculate the distance for new location in feet 
                     lblFLDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                            + (FLMinTop - (canvasTop + Top)) / 3 * .1, 1, MidpointRounding.AwayFromZero));
+                            + (FLMinTop - (canvasTop + Top)) / 3 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblFLDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblFLDistance.Text) > m_dMaxDistance)
@@ -124,7 +124,7 @@ namespace Meltazo
                     //Calculate the distance for new location in feet 
                     lblFRDistance.Text = Convert.ToString(Math.Round
                         (m_dMinDistance + (FRMinTop -
-                        (canvasTop + Top)) / 3 * .1, 1, MidpointRounding.AwayFromZero));
+                        (canvasTop + Top)) / 3 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblFRDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblFRDistance.Text) > m_dMaxDistance)
@@ -165,7 +165,7 @@ namespace Meltazo
                     ((Image)sender).SetValue(Canvas.TopProperty, canvasTop + Top);
                     //Calculate the distance for new location in feet 
                     lblFCtrDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                            + (FCtrMinTop - (canvasTop + Top)) / 3 * .1, 1, MidpointRounding.AwayFromZero));
+                            + (FCtrMinTop - (canvasTop + Top)) / 3 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblFCtrDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblFCtrDistance.Text) > m_dMaxDistance)
@@ -207,7 +207,7 @@ namespace Meltazo
                     ((Image)sender).SetValue(Canvas.LeftProperty, canvasLeft + Left);
                     //Calculate the distance in feet for the current left position
                     lblSLDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                            + (SLMinLeft - (canvasLeft + Left)) / 5 * .1, 1, MidpointRounding.AwayFromZero));
+                            + (SLMinLeft - (canvasLeft + Left)) / 5 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblSLDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblSLDistance.Text) > m_dMaxDistance)
@@ -249,7 +249,7 @@ namespace Meltazo
                     ((Image)sender).SetValue(Canvas.LeftProperty, canvasLeft + Left);
                     //Calculate the distance in feet for the current left position
                     lblSRDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                        + (canvasLeft + Left - SRMinLeft) / 5 * .1, 1, MidpointRounding.AwayFromZero));
+                        + (canvasLeft + Left - SRMinLeft) / 5 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblSRDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblSRDistance.Text) > m_dMaxDistance)
@@ -297,7 +297,7 @@ namespace Meltazo
                     ((Image)sender).SetValue(Canvas.TopProperty, canvasTop + Top);
                     //Calculate the distance in feet for the current top position
                     lblRLDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                        + (canvasTop + Top - RLMinTop) / 3 * .1, 1, MidpointRounding.AwayFromZero));
+                        + (canvasTop + Top - RLMinTop) / 3 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblRLDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblRLDistance.Text) > m_dMaxDistance)
@@ -343,7 +343,7 @@ namespace Meltazo
                     ((Image)sender).SetValue(Canvas.TopProperty, canvasTop + Top);
                     //Calculate the distance in feet for the current top position
                     lblRRDistance.Text = Convert.ToString(Math.Round(m_dMinDistance
-                        + (canvasTop + Top - RRMinTop) / 3 * .1, 1, MidpointRounding.AwayFromZero));
+                        + (canvasTop + Top - RRMinTop) / 3 * m_dDistanceLargeChange, 1, MidpointRounding.AwayFromZero));
                     //If the rounded distance value exceed the wall...
                     if (Convert.ToDouble(lblRRDistance.Text) < m_dMinDistance ||
                         Convert.ToDouble(lblRRDistance.Text) > m_dMaxDistance)
@@ -390,20 +390,20 @@ namespace Meltazo
                 ToString(CultureInfo.CurrentCulture);
 
             //put back the distance from registry to label text
-            lblFLDistance.Text = Convert.ToString(FLDistance);            
-            lblFRDistance.Text = Convert.ToString(FRDistance);            
-            lblFCtrDistance.Text = Convert.ToString(FCtrDistance);
-            lblSLDistance.Text = Convert.ToString(SLDistance);
-            lblSRDistance.Text = Convert.ToString(SRDistance);
-            lblRLDistance.Text = Convert.ToString(RLDistance);
+            lblFLDistance.Text = FLDistance;            
+            lblFRDistance.Text = FRDistance;            
+            lblFCtrDistance.Text = FCtrDistance;
+            lblSLDistance.Text = SLDistance;
+            lblSRDistance.Text = SRDistance;
+            lblRLDistance.Text = RLDistance;
             // The labels must be filled before the positions are computed, because the positions
             // are parsed back from this label text. Nothing here clamps a stored distance, so a
             // value outside the minimum and maximum puts the icon beyond its drag limits.
-            lblRRDistance.Text = Convert.ToString(RRDistance);
+            lblRRDistance.Text = RRDistance;
 
             //Time to the stored them back according to its distance number
             //Calculate the front left speaker position in canvas 
-            double FLDistanceDecimal = (Convert.ToDouble(lblFLDistance.Text) -m_dMinDistance) / .1;
+            double FLDistanceDecimal = (Convert.ToDouble(lblFLDistance.Text) -m_dMinDistance) / m_dDistanceLargeChange;
             //Subtract the position with its distance decimal * its multiplier-
             imgSpeakerFrontLeft.SetValue(Canvas.TopProperty,
                 FLMinTop - (FLDistanceDecimal * 3));
@@ -415,7 +415,7 @@ namespace Meltazo
                 FLMinLeft - (FLDistanceDecimal * 2));
 
             //Calculate the front right speaker position in canvas 
-            double FRDistanceDecimal = (Convert.ToDouble(lblFRDistance.Text) - m_dMinDistance) / .1;
+            double FRDistanceDecimal = (Convert.ToDouble(lblFRDistance.Text) - m_dMinDistance) / m_dDistanceLargeChange;
             //Subtract the position with its distance decimal * its multiplier-
             imgSpeakerFrontRight.SetValue(Canvas.TopProperty,
                 FRMinTop - (FRDistanceDecimal * 3));
@@ -425,25 +425,25 @@ namespace Meltazo
                 FRMinLeft + (FRDistanceDecimal * 2));
 
             //Calculate the front center speaker position in canvas 
-            double FCtrDistanceDecimal = (Convert.ToDouble(lblFCtrDistance.Text) -m_dMinDistance)/ .1;
+            double FCtrDistanceDecimal = (Convert.ToDouble(lblFCtrDistance.Text) -m_dMinDistance)/ m_dDistanceLargeChange;
             //Subtract the position with its distance decimal * its multiplier
             imgSpeakerFrontCenter.SetValue(Canvas.TopProperty,
                 FCtrMinTop - (FCtrDistanceDecimal * 3));
 
             //Calculate the middle left speaker position in canvas 
-            double SLDistanceDecimal = (Convert.ToDouble(lblSLDistance.Text) -m_dMinDistance )/ .1;
+            double SLDistanceDecimal = (Convert.ToDouble(lblSLDistance.Text) -m_dMinDistance )/ m_dDistanceLargeChange;
             //Subtract the position with its distance decimal * its multiplier
             imgSpeakerMiddleLeft.SetValue(Canvas.LeftProperty,
                 SLMinLeft - (SLDistanceDecimal * 5));
 
             //Calculate the middle right speaker position in canvas 
-            double SRDistanceDecimal = (Convert.ToDouble(lblSRDistance.Text) -m_dMinDistance )/ .1;
+            double SRDistanceDecimal = (Convert.ToDouble(lblSRDistance.Text) -m_dMinDistance )/ m_dDistanceLargeChange;
             //Add the position with its distance decimal * its multiplier
             imgSpeakerMiddleRight.SetValue(Canvas.LeftProperty,
                 SRMinLeft + (SRDistanceDecimal * 5));
 
             //Calculate the rear left speaker position in canvas 
-            double RLDistanceDecimal = (Convert.ToDouble(lblRLDistance.Text) -m_dMinDistance )/ .1;
+            double RLDistanceDecimal = (Convert.ToDouble(lblRLDistance.Text) -m_dMinDistance )/ m_dDistanceLargeChange;
             //Shift the position by its distance decimal * its multiplier
             imgSpeakerBackLeft.SetValue(Canvas.TopProperty,
                 RLMinTop + (RLDistanceDecimal * 3));
@@ -453,7 +453,7 @@ namespace Meltazo
                 RLMinLeft - (RLDistanceDecimal * 2));
 
             //Calculate the rear right speaker position in canvas 
-            double RRDistanceDecimal = (Convert.ToDouble(lblRRDistance.Text) -m_dMinDistance )/ .1;
+            double RRDistanceDecimal = (Convert.ToDouble(lblRRDistance.Text) -m_dMinDistance )/ m_dDistanceLargeChange;
             //Add the position with its distance decimal * its multiplier
             imgSpeakerBackRight.SetValue(Canvas.TopProperty,
                 RRMinTop + (RRDistanceDecimal * 3));

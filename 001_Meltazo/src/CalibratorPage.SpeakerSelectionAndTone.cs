@@ -183,7 +183,7 @@ namespace Meltazo
                         imgSpeakerFrontLeft.Source    = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");
                         // This is the front-left channel mask. The Test button uses the same mask
                         // for this speaker, so the two places must stay in step.
-                        ctSpeakers.StartSpeakerTestContinuous(0x00080000u);
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_FL));
                     }
 
                     // Exactly one Reveal flag is true after any click. The flag marks the selected
@@ -201,7 +201,7 @@ namespace Meltazo
                         PlayFR = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerFrontRight.Source   = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x00100000u);
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_FR));
                     }
                     
                     RevealFL = false; RevealFR = true; RevealFCtr = false; RevealSL = false; RevealSR = false; RevealRL = false; RevealRR = false; RevealSubWoofer = false;
@@ -216,7 +216,7 @@ namespace Meltazo
                         PlayFCtr = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerFrontCenter.Source  = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x00200000u);     
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_C));     
                     }
                     
                     RevealFL = false; RevealFR = false; RevealFCtr = true; RevealSL = false; RevealSR = false; RevealRL = false; RevealRR = false; RevealSubWoofer = false;
@@ -231,7 +231,7 @@ namespace Meltazo
                         PlaySL = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerMiddleLeft.Source   = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x00400000u);       
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_SL));       
                     }
                     
                     RevealFL = false; RevealFR = false; RevealFCtr = false; RevealSL = true; RevealSR = false; RevealRL = false; RevealRR = false; RevealSubWoofer = false;
@@ -247,7 +247,7 @@ namespace Meltazo
                         PlaySR = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerMiddleRight.Source  = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x00800000u);
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_SR));
                     }
 
                     RevealFL = false; RevealFR = false; RevealFCtr = false; RevealSL = false; RevealSR = true; RevealRL = false; RevealRR = false; RevealSubWoofer = false;
@@ -262,7 +262,7 @@ namespace Meltazo
                         PlayRL = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerBackLeft.Source     = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x01000000u); 
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_RL)); 
                     }
                     
                     RevealFL = false; RevealFR = false; RevealFCtr = false; RevealSL = false; RevealSR = false; RevealRL = true; RevealRR = false; RevealSubWoofer = false;
@@ -277,7 +277,7 @@ namespace Meltazo
                         PlayRR = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgSpeakerBackRight.Source    = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x02000000u); 
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_RR)); 
                     }
                     
                     RevealFL = false; RevealFR = false; RevealFCtr = false; RevealSL = false; RevealSR = false; RevealRL = false; RevealRR = true; RevealSubWoofer = false;
@@ -292,7 +292,7 @@ namespace Meltazo
                         PlaySubWoofer = true;
                         ctSpeakers.StopSpeakersTest();                        
                         imgWoofer.Source              = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSubwooferOffDown");
-                        ctSpeakers.StartSpeakerTestContinuous(0x04000000u);
+                        ctSpeakers.StartSpeakerTestContinuous((uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_LFE));
                     }
 
                     RevealFL = false; RevealFR = false; RevealFCtr = false; RevealSL = false; RevealSR = false; RevealRL = false; RevealRR = false; RevealSubWoofer = true;
@@ -334,14 +334,14 @@ namespace Meltazo
                 // radioSelect then holds that speaker's channel mask.
                 if (rdbSelectedSpeaker.IsChecked == true)
                 {
-                    if (RevealFL)   { imgSpeakerFrontLeft.Source                 = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");    PlayFL     = true; radioSelect = 0x00080000u; }
-                    if (RevealFR)   { imgSpeakerFrontRight.Source                = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffDown");    PlayFR     = true; radioSelect = 0x00100000u; }
-                    if (RevealFCtr) { imgSpeakerFrontCenter.Source               = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffDown");   PlayFCtr    = true; radioSelect = 0x00200000u; }
-                    if (RevealSL)   { imgSpeakerMiddleLeft.Source                = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffDown");    PlaySL     = true; radioSelect = 0x00400000u; }
-                    if (RevealSR)   { imgSpeakerMiddleRight.Source               = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffDown");    PlaySR     = true; radioSelect = 0x00800000u; }
-                    if (RevealRL)   { imgSpeakerBackLeft.Source                  = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffDown");    PlayRL     = true; radioSelect = 0x01000000u; }
-                    if (RevealRR)   { imgSpeakerBackRight.Source                 = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffDown");    PlayRR     = true; radioSelect = 0x02000000u; }
-                    if (RevealSubWoofer) {imgWoofer.Source                       = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSubwooferOffDown"); PlaySubWoofer = true; radioSelect = 0x04000000u; }
+                    if (RevealFL)   { imgSpeakerFrontLeft.Source                 = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");    PlayFL     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_FL); }
+                    if (RevealFR)   { imgSpeakerFrontRight.Source                = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffDown");    PlayFR     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_FR); }
+                    if (RevealFCtr) { imgSpeakerFrontCenter.Source               = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffDown");   PlayFCtr    = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_C); }
+                    if (RevealSL)   { imgSpeakerMiddleLeft.Source                = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffDown");    PlaySL     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_SL); }
+                    if (RevealSR)   { imgSpeakerMiddleRight.Source               = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffDown");    PlaySR     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_SR); }
+                    if (RevealRL)   { imgSpeakerBackLeft.Source                  = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffDown");    PlayRL     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_RL); }
+                    if (RevealRR)   { imgSpeakerBackRight.Source                 = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffDown");    PlayRR     = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_RR); }
+                    if (RevealSubWoofer) {imgWoofer.Source                       = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSubwooferOffDown"); PlaySubWoofer = true; radioSelect = (uint)(CTSndCr.TST_BROADCAST.TESTOUTPUT_LFE); }
 
                     ctSpeakers.StartSpeakerTestContinuous(radioSelect);
                     btnPlayPauseForSpeakerCalibration.Content                    = MeltazoUtil.GetResourceString("resStrStop");
@@ -451,7 +451,7 @@ namespace Meltazo
             // Exact match, not a bit test: this layout value alone turns on the front-left and
             // front-right speakers. The bit checks below use HasSpeakerConfig and can add more
             // speakers to it.
-            if (spkConfig == 0x40000000u)
+            if (spkConfig == MeltazoConst.CONFIG_BUILDIN)
             {
                 lblFLDistance.Visibility  = Visibility.Visible;
                 lblFRDistance.Visibility  = Visibility.Visible;
@@ -471,7 +471,7 @@ namespace Meltazo
             // Each bit turns on one speaker's distance label, level label, button, caption and
             // image. The feet labels are not shown here; the distance-unit choice at the end
             // decides between metres and feet.
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0001u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_FL))
             {
                 lblFLDistance.Visibility  = Visibility.Visible;
                 lblFLLevel.Visibility     = Visibility.Visible;
@@ -480,7 +480,7 @@ namespace Meltazo
                 imgSpeakerFrontLeft.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0002u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_FR))
             {
                 lblFRDistance.Visibility  = Visibility.Visible;
                 lblFRLevel.Visibility     = Visibility.Visible;
@@ -490,7 +490,7 @@ namespace Meltazo
             }
               
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0004u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_FC))
             {
                 lblFCtrDistance.Visibility  = Visibility.Visible;
                 lblFCtrLevel.Visibility     = Visibility.Visible;
@@ -500,7 +500,7 @@ namespace Meltazo
             }
                 
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0200u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_SL))
             {
                 lblSLDistance.Visibility    = Visibility.Visible;
                 lblSLLevel.Visibility       = Visibility.Visible;
@@ -510,7 +510,7 @@ namespace Meltazo
             }
                
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0400u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_SR))
             {
                 lblSRDistance.Visibility    = Visibility.Visible;
                 lblSRLevel.Visibility       = Visibility.Visible;
@@ -520,7 +520,7 @@ namespace Meltazo
             }
                 
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0010u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_RL))
             {
                 lblRLDistance.Visibility    = Visibility.Visible;
                 lblRLLevel.Visibility       = Visibility.Visible;
@@ -530,7 +530,7 @@ namespace Meltazo
             }
                 
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0020u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_RR))
             {
                 lblRRDistance.Visibility = Visibility.Visible;
                 lblRRLevel.Visibility = Visibility.Visible;
@@ -540,7 +540,7 @@ namespace Meltazo
             }
                 
             
-            if (ctSpeakers.HasSpeakerConfig(spkConfig, 0x0008u))
+            if (ctSpeakers.HasSpeakerConfig(spkConfig, MeltazoConst.CONFIG_SUBWOOFER))
             {
                 lblWooferDistance.Visibility = Visibility.Visible;
                 lblWooferLevel.Visibility    = Visibility.Visible;

@@ -196,8 +196,8 @@ namespace Meltazo
 						if (MeltazoCtrl.GetParamInt(MeltazoControlID.SpkConfig, out SpkConfig))
 						{
 							// The speaker display is refreshed only when SpkConfig differs from
-							// 0x80000000; if GetParamInt fails, nothing is refreshed.
-							if (SpkConfig != 0x80000000)
+							// CONFIG_HEADPHONE; if GetParamInt fails, nothing is refreshed.
+							if (SpkConfig != MeltazoConst.CONFIG_HEADPHONE)
 							{
 								DisplaySelectedSpeaker();
 							}
@@ -388,44 +388,44 @@ namespace Meltazo
         public void SetDefaultSpeakerDistance()
         {
             // FLSpeaker Position
-            double calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            double calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             // Each 0.1 of distance above m_dMinDistance is one step; with a default 1.0 above the
             // minimum that is 10 steps, so FL moves up 30 and left 20 from (72, 80) to (42, 60).
             imgSpeakerFrontLeft.SetValue(Canvas.TopProperty, FLMinTop - (calculateValue * 3));
             imgSpeakerFrontLeft.SetValue(Canvas.LeftProperty, FLMinLeft - (calculateValue * 2));
 
             // FRSpeaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             imgSpeakerFrontRight.SetValue(Canvas.TopProperty, FRMinTop - (calculateValue * 3));
             // The right-hand speakers mirror the left ones: Left grows by the same 2 per step that
             // FL subtracts, so the pair spreads apart symmetrically.
             imgSpeakerFrontRight.SetValue(Canvas.LeftProperty, FRMinLeft + (calculateValue * 2));
 
             // FCtr Speaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             // The centre speaker only moves vertically; its Min and Max Left are both 140, so Left
             // is left as laid out.
             imgSpeakerFrontCenter.SetValue(Canvas.TopProperty, FCtrMinTop - (calculateValue * 3));
 
             // SL Speaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             // Side speakers move only horizontally, 5 per step, because their Min and Max Top are
             // both 120.
             imgSpeakerMiddleLeft.SetValue(Canvas.LeftProperty, SLMinLeft - (calculateValue * 5));
 
             // SR Speaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             imgSpeakerMiddleRight.SetValue(Canvas.LeftProperty, SRMinLeft + (calculateValue * 5));
 
             // RL Speaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             // Rear speakers move down (Top grows) rather than up, away from the listener toward
             // the back.
             imgSpeakerBackLeft.SetValue(Canvas.TopProperty, RLMinTop + (calculateValue * 3));
             imgSpeakerBackLeft.SetValue(Canvas.LeftProperty, RLMinLeft - (calculateValue * 2));
 
             // RR Speaker Position
-            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / 0.1;
+            calculateValue = (m_dDefaultDistanceValue - m_dMinDistance) / m_dDistanceLargeChange;
             imgSpeakerBackRight.SetValue(Canvas.TopProperty, RRMinTop + (calculateValue * 3));
             imgSpeakerBackRight.SetValue(Canvas.LeftProperty, RRMinLeft + (calculateValue * 2));
         }

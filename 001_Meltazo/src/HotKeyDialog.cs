@@ -120,7 +120,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.ScoutModeOn, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.ScoutModeOn, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             idx = GetHotKeyListIndex(HotKeyTask.SBX, HotKeyList);
             if (idx >= 0)
@@ -131,7 +131,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.SBX, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.SBX, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             idx = GetHotKeyListIndex(HotKeyTask.VoiceFx, HotKeyList);
             if (idx >= 0)
@@ -142,7 +142,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.VoiceFx, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.VoiceFx, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             idx = GetHotKeyListIndex(HotKeyTask.Profile1, HotKeyList);
             if (idx >= 0)
@@ -162,7 +162,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.Profile1, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.Profile1, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             idx = GetHotKeyListIndex(HotKeyTask.Profile2, HotKeyList);
             if (idx >= 0)
@@ -182,7 +182,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.Profile2, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.Profile2, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             idx = GetHotKeyListIndex(HotKeyTask.Profile3, HotKeyList);
             if (idx >= 0)
@@ -202,7 +202,7 @@ namespace Meltazo
             }
             else
                 HotKeyObjectList.Add(new HotKeyObject(HotKeyObjectList.Count,
-                             new HotKeyInfo() { TaskID = HotKeyTask.Profile3, IsEnabled = true, IsRegistered = (uint)MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
+                             new HotKeyInfo() { TaskID = HotKeyTask.Profile3, IsEnabled = true, IsRegistered = MeltazoLegacy.S_FALSE, EndpointID = HotKeyEndpointID }));
 
             // The checkbox is ticked only when at least one task was stored and every row is
             // enabled. Blank rows count as enabled, so with two stored enabled tasks and four

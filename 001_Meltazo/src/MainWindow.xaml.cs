@@ -1730,8 +1730,7 @@ namespace Meltazo
 
                     // Every cached menu page receives the update, and the visible one is navigated
                     // again to refresh it.
-                    MeltazoPage mbPage = null;
-                    mbPage = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);
+                    MeltazoPage mbPage = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);
                     mbPage.UpdateFeature(GroupID, AID, true);
                     if ((int)CurrentPageIndex == i)
                     {
@@ -1890,7 +1889,7 @@ namespace Meltazo
                 // Otherwise they are dropped. The page is read once, as the tab can change on the
                 // UI thread meanwhile.
                 ProfileMenuPage ProfilePage = CurrentTabPage as ProfileMenuPage;
-                if ((int)CurrentPageIndex == 0 && ProfilePage != null)
+                if (CurrentPageIndex == MB5MenuTabIndex.Profile && ProfilePage != null)
                 {
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                         new AudioLibMasterVolumeCallbackFunction(ProfilePage.HandleAudLibVolumeCallback), AVolume, AMute);
@@ -1933,7 +1932,7 @@ namespace Meltazo
                 Util.PrintDebug("HandleAudLibDeviceNotifyCallback: Endpoint ID is null");
                 return;
             }
-            string DeviceID = (string)AData.lpcwszAudEndpointID;
+            string DeviceID = AData.lpcwszAudEndpointID;
 
             // A device change when bNeedToReinitialize is true should cause a complete re-initialization of device.
             // However, not all device change will cause a device re-initialization.
@@ -2071,7 +2070,7 @@ namespace Meltazo
                 {
                     if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterAnalog)
                     {
-                        if ((int)CurrentPageIndex == 0 && CurrentTabPage != null)
+                        if (CurrentPageIndex == MB5MenuTabIndex.Profile && CurrentTabPage != null)
                         {
                             (CurrentTabPage as ProfileMenuPage).UpdateBXMasterVolumeControls(MasterMute);
                         }
@@ -2471,8 +2470,7 @@ namespace Meltazo
 
                         if (CurrentPageIndex == MB5MenuTabIndex.Settings)
                         {
-                            // Index 5 is MB5MenuTabIndex.Settings.
-                            MB5MenuPageList[5] = null;
+                            MB5MenuPageList[(int)MB5MenuTabIndex.Settings] = null;
                             // Resetting the index defeats the same-tab early return in
                             // SelectMenuTabPage, so the Settings page is rebuilt with the restored
                             // distances.

@@ -193,8 +193,7 @@ namespace Meltazo
         /// </summary>
         private int CTHotkeyCallbackFunc(int eEvent, IntPtr ACTHotkey, int lpClientData)
         {
-            HKDetectLibrary.CTHOTKEY HKData = new HKDetectLibrary.CTHOTKEY();
-            HKData = (HKDetectLibrary.CTHOTKEY)Marshal.PtrToStructure(ACTHotkey, typeof(HKDetectLibrary.CTHOTKEY));
+            HKDetectLibrary.CTHOTKEY HKData = (HKDetectLibrary.CTHOTKEY)Marshal.PtrToStructure(ACTHotkey, typeof(HKDetectLibrary.CTHOTKEY));
             // nTaskID is cast without checking the range; a value outside HotKeyTask matches no
             // case in ReceiveCallback.
             ReceiveCallback(HKData.szEPID, (HotKeyTask)HKData.nTaskID);
@@ -304,7 +303,6 @@ namespace Meltazo
                     // per entry.
                     for (int i = 0; i < (int)CTHStruct.dwCount; i++)
                     {
-                        HotKeys[i] = new HKDetectLibrary.CTHOTKEY();
                         HotKeys[i] = (HKDetectLibrary.CTHOTKEY)Marshal.PtrToStructure(pData, typeof(HKDetectLibrary.CTHOTKEY));
                         pData = IntPtr.Add(pData, Marshal.SizeOf(HotKeys[i]));
                     }
@@ -600,17 +598,17 @@ namespace Meltazo
                 string val = "";
                 // Modifier bits here are Alt = 1, Ctrl = 2, Shift = 4, shown in the order Ctrl,
                 // Shift, Alt. For example 6 with key A gives "Ctrl + Shift + A".
-                if ((ModifierKey & 2u) != 0)
+                if ((ModifierKey & HotKeyConst.MOD_CONTROL) != 0)
                 {
                     val = Meltazo.MeltazoUtil.GetResourceString("resStrKeyCtrl") + " + ";
                 }
 
-                if ((ModifierKey & 4u) != 0)
+                if ((ModifierKey & HotKeyConst.MOD_SHIFT) != 0)
                 {
                     val += Meltazo.MeltazoUtil.GetResourceString("resStrKeyShift") + " + ";
                 }
 
-                if ((ModifierKey & 1u) != 0)
+                if ((ModifierKey & HotKeyConst.MOD_ALT) != 0)
                 {
                     val += Meltazo.MeltazoUtil.GetResourceString("resStrKeyAlt") + " + ";
                 }
@@ -709,8 +707,7 @@ namespace Meltazo
         {
             get
             {
-                List<MeltazoProfileInfo> list =PList;
-                return list;
+                return PList;
             }
         }
 

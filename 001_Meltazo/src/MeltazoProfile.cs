@@ -1623,8 +1623,7 @@ namespace Meltazo
         private void ApplyColorThemeSettings(Hashtable AHashList) {
             if (AHashList.ContainsKey("settings_color_mode")) {
                 string themeName = "";
-                string profileThemeStr = "";
-                profileThemeStr = (string)AHashList["settings_color_mode"];
+                string profileThemeStr = (string)AHashList["settings_color_mode"];
                 if (profileThemeStr == "ZetaC") themeName = MeltazoUtil.MalThemeZetaCyan;
                 else if (profileThemeStr == "ZetaB") themeName = MeltazoUtil.MalThemeZetaBlue;
                 else if (profileThemeStr == "ZetaG") themeName = MeltazoUtil.MalThemeZetaGreen;

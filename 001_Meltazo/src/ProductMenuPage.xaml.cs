@@ -134,11 +134,11 @@ namespace Meltazo
 	    {
             if ((sender as TextBlock).IsEnabled)
             {
-                (sender as TextBlock).Foreground = (System.Windows.Media.Brush)MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
+                (sender as TextBlock).Foreground = MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
             }
             else
             {
-                (sender as TextBlock).Foreground = (System.Windows.Media.Brush)MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
+                (sender as TextBlock).Foreground = MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
             }
         }
 

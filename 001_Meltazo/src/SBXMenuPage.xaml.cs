@@ -608,7 +608,7 @@ namespace Meltazo
 
                             // The result of opening is not checked, so a failed open still goes on
                             // to sizing and Play.
-                            bool Opened = winCTMPlayer.OpenURL(THXDemoFilename);
+                            winCTMPlayer.OpenURL(THXDemoFilename);
                             bForceReopenUrl = false;
                             // TranslatePoint gives the demo grid's offset inside the main window.
                             // The player is inset by one unit on each side, so a 300×200 grid gets
@@ -1000,7 +1000,7 @@ namespace Meltazo
         {
             csldrSurround.ValueText = csldrSurround.Value.ToString();
             // This is the reverse of the load scaling: a slider value of 46 is stored as 0.46.
-            ChangedValue = ((double)csldrSurround.Value / 100.0);
+            ChangedValue = (csldrSurround.Value / 100.0);
             
             if (!bUpdateUI)
                 MalCtrl.SetParamDouble(MeltazoControlID.THXSurroundValue, ChangedValue);
@@ -1011,7 +1011,7 @@ namespace Meltazo
         private void csldrCrystalizer_ValueChanged(object sender, RoutedPropertyChangedEventArgs<int> e)
         {
             csldrCrystallizer.ValueText = csldrCrystallizer.Value.ToString();
-            ChangedValue = ((double)csldrCrystallizer.Value / 100.0);
+            ChangedValue = (csldrCrystallizer.Value / 100.0);
             if (!bUpdateUI)
                 MalCtrl.SetParamDouble(MeltazoControlID.THXCrystalValue, ChangedValue);
             EffectWindow.SetCrystalizerLevel(csldrCrystallizer.Value);
@@ -1033,7 +1033,7 @@ namespace Meltazo
         private void csldrDialogPlus_ValueChanged(object sender, RoutedPropertyChangedEventArgs<int> e)
         {
             csldrDialogPlus.ValueText = csldrDialogPlus.Value.ToString();
-            ChangedValue = ((double)csldrDialogPlus.Value / 100.0);
+            ChangedValue = (csldrDialogPlus.Value / 100.0);
             if (!bUpdateUI)
                 MalCtrl.SetParamDouble(MeltazoControlID.THXDlgPlusValue, ChangedValue);
             EffectWindow.SetDialogPlusLevel(csldrDialogPlus.Value);
@@ -1042,7 +1042,7 @@ namespace Meltazo
         private void csldrSmartVolume_ValueChanged(object sender, RoutedPropertyChangedEventArgs<int> e)
         {
             csldrSmartVolume.ValueText = csldrSmartVolume.Value.ToString();
-            ChangedValue = ((double)csldrSmartVolume.Value / 100.0);
+            ChangedValue = (csldrSmartVolume.Value / 100.0);
             if (!bUpdateUI)
                 MalCtrl.SetParamDouble(MeltazoControlID.THXSmrtVolValue, ChangedValue);
             EffectWindow.SetSmartVolumeLevel(csldrSmartVolume.Value);

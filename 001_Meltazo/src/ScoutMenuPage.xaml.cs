@@ -166,11 +166,11 @@ namespace Meltazo
         /// </summary>
         public static SolidColorBrush GetHotKeyTextColor(UInt32 ARegistered)
         {
-           if( (uint)ARegistered == MalConst.S_OK)
+           if( ARegistered == MalConst.S_OK)
             {
                 return MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
             }
-            else if( (uint)ARegistered == MalConst.S_FALSE)
+            else if( ARegistered == MalConst.S_FALSE)
            {
                return MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
            }

@@ -82,7 +82,7 @@ namespace Meltazo
 
                 // These two speaker configuration values turn the Calibrator tab off. Any other
                 // value turns it back on.
-                if (Temp == 0x80000000u || Temp == 0x40000000u)
+                if (Temp == MeltazoConst.CONFIG_HEADPHONE || Temp == MeltazoConst.CONFIG_BUILDIN)
                 {
                     btnSubTabCalibrator.IsEnabled = false;
                 }
@@ -96,8 +96,7 @@ namespace Meltazo
             {
                 if (SettingsPageList[i] != null)
                 {
-                    MeltazoPage pMeltazoPage = null;
-                    pMeltazoPage = (MeltazoPage)GetSettingsPage((SettingsMenuTabIndex)i);
+                    MeltazoPage pMeltazoPage = (MeltazoPage)GetSettingsPage((SettingsMenuTabIndex)i);
                     pMeltazoPage.UpdateFeature(AGroupID, AID, true);
 
                     if ((int)CurrentSettingsTabIndex == i)

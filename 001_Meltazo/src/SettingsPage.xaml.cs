@@ -265,7 +265,6 @@ namespace Meltazo
         /// </summary>
         private void StopMusicThreadRun()
         {
-            int counterToBlock = 0;
             // This is a busy wait with no sleep. It spins one core for as long as the test tone
             // plays.
             while (ctSpeakers.SpeakerTesting())
@@ -614,13 +613,13 @@ namespace Meltazo
             else if (MeltazoUtil.IsInternalTest())
             {
                 // These test entries all carry Tag 0.
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStrBuildInSpeakers"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStrHeadphones"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStrSpeakers"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStrStereo"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStrQuadraphonic"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStr51Surround"));
-                AddComboBoxItem(cboxSelectSpeaker, 0, MeltazoUtil.GetResourceString("resStr71Surround"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStrBuildInSpeakers"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStrHeadphones"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStrSpeakers"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStrStereo"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStrQuadraphonic"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStr51Surround"));
+                AddComboBoxItem(cboxSelectSpeaker, MeltazoConst.CONFIG_NULL, MeltazoUtil.GetResourceString("resStr71Surround"));
             }
 
             // With no layouts, the test area and the preset picker are hidden, since the speaker

@@ -425,7 +425,7 @@ namespace Meltazo
                 // the start fails, so the user never hears the microphone twice.
                 TurnOffEffectForMicrophoneTest(true);
                 // Headset products play the test at half volume, and all others at full volume.
-                if (AudioLibrary.StartMonitorAudioInputEndpoint(APlaybackEndptID, CurrentRecordingEndptID, (float)(ProductInfo.IsHeadsetProduct() ? 0.5f : 1.0f)))
+                if (AudioLibrary.StartMonitorAudioInputEndpoint(APlaybackEndptID, CurrentRecordingEndptID, ProductInfo.IsHeadsetProduct() ? 0.5f : 1.0f))
                 {
                     bIsInputMonitoring = true;
                     btnMicTest.Content = MeltazoUtil.GetResourceString("resStrStop");
