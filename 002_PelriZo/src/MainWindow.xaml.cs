@@ -54,7 +54,7 @@ namespace PelriZo
     /// <summary>
     /// Window_Closing consults this to decide whether to ask for confirmation.
     /// </summary>
-    private ZalreNorPageID currPageID = ZalreNorPageID.RequestPage;
+    private WizardPageID currPageID = WizardPageID.RequestPage;
 
 
 
@@ -89,9 +89,9 @@ namespace PelriZo
     {
       // No prompt appears on the result page, so Close() from the Finish button goes through.
       // Answering No cancels the close.
-      if (currPageID != ZalreNorPageID.ResultPage && MessageBox.Show(
+      if (currPageID != WizardPageID.ResultPage && MessageBox.Show(
         (string)Application.Current.FindResource("resStrCloseConfirmation"),
-        (string)Application.Current.FindResource("resStrAppTitleZalreNorMgr"),
+        (string)Application.Current.FindResource("resStrAppTitleActivationMgr"),
         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
       {
         e.Cancel = true;
@@ -189,21 +189,21 @@ namespace PelriZo
 
     private void Click_BtnBack(System.Object sender, System.Windows.RoutedEventArgs e)
     {
-      if (currPageID == ZalreNorPageID.RequestPage)
+      if (currPageID == WizardPageID.RequestPage)
         return;
 
       switch (currPageID)
       {
-        case ZalreNorPageID.ActivationPage:
-          currPageID = ZalreNorPageID.RequestPage;
-          ShowPage(ZalreNorPageID.RequestPage);
+        case WizardPageID.ActivationPage:
+          currPageID = WizardPageID.RequestPage;
+          ShowPage(WizardPageID.RequestPage);
           break;
-        case ZalreNorPageID.ResultPage:  // moving from the ResultPage to the RequestPage
+        case WizardPageID.ResultPage:  // moving from the ResultPage to the RequestPage
           BtnBack.Visibility = System.Windows.Visibility.Collapsed;
           BtnNext.Content = (string)Application.Current.FindResource("resStrFinish");
 
-          currPageID = ZalreNorPageID.RequestPage;
-          ShowPage(ZalreNorPageID.RequestPage);
+          currPageID = WizardPageID.RequestPage;
+          ShowPage(WizardPageID.RequestPage);
           break;
       }
     }
@@ -212,13 +212,13 @@ namespace PelriZo
     {
       switch (currPageID)
       {
-        case ZalreNorPageID.RequestPage:
+        case WizardPageID.RequestPage:
           // An invalid key shows a warning and leaves the wizard on the request page.
           if (pageReq.VerifyActivationKey() == false)
           {
             MessageBox.Show(
               (string)Application.Current.FindResource("resStrInvalidKey"),
-              (string)Application.Current.FindResource("resStrAppTitleZalreNorMgr"),
+              (string)Application.Current.FindResource("resStrAppTitleActivationMgr"),
               MessageBoxButton.OK, MessageBoxImage.Warning);
             return;
           }
@@ -226,34 +226,34 @@ namespace PelriZo
           // Runs synchronously in the click handler. ActRes must be set before ShowPage, which
           // loads the result page that reads it.
           ActRes = pageReq.ActivateKey();
-          currPageID = ZalreNorPageID.ResultPage;
-          ShowPage(ZalreNorPageID.ResultPage);
+          currPageID = WizardPageID.ResultPage;
+          ShowPage(WizardPageID.ResultPage);
           break;
-        case ZalreNorPageID.ActivationPage:
-          currPageID = ZalreNorPageID.ResultPage;
-          ShowPage(ZalreNorPageID.ResultPage);
+        case WizardPageID.ActivationPage:
+          currPageID = WizardPageID.ResultPage;
+          ShowPage(WizardPageID.ResultPage);
           break;
-        case ZalreNorPageID.ResultPage:
+        case WizardPageID.ResultPage:
           this.Close();
           break;
       }
     }
 
-    private void ShowPage(ZalreNorPageID pageID)
+    private void ShowPage(WizardPageID pageID)
     {
       // A control can have only one parent, so the current page is detached before the next one is
       // added.
       GridPageContent.Children.Clear();
 
-      ZalreNorPage currPage;
+      WizardPage currPage;
 
       switch (pageID)
       {
-        case ZalreNorPageID.RequestPage:
+        case WizardPageID.RequestPage:
           currPage = pageReq;
           BtnNext.Content = (string)Application.Current.FindResource("resStrActivate");
           break;
-        case ZalreNorPageID.ResultPage:
+        case WizardPageID.ResultPage:
           currPage = pageRes;
           // Back is offered only when the result's numeric value is not 0, which gives a way to
           // retry.

@@ -14,13 +14,13 @@ namespace PelriZo
     /// <summary>
     /// Interaction logic for PageRequest.xaml
     /// </summary>
-    public partial class PageRequest : ZalreNorPage
+    public partial class PageRequest : WizardPage
     {
         /// <summary>
         /// The base constructor records this page as RequestPage and hooks the Loaded handler that
         /// sets the "In" visual state.
         /// </summary>
-        public PageRequest() : base(ZalreNorPageID.RequestPage)
+        public PageRequest() : base(WizardPageID.RequestPage)
         {
             InitializeComponent();
             

@@ -7,9 +7,9 @@ namespace PelriZo
    /// <summary>
    ///   Page showing the result of the activation
    /// </summary>
-   public partial class PageResult : ZalreNorPage
+   public partial class PageResult : WizardPage
    {
-      public PageResult() : base(ZalreNorPageID.ResultPage)
+      public PageResult() : base(WizardPageID.ResultPage)
       {
          // Required to initialize variables
          InitializeComponent();

@@ -5,13 +5,13 @@ namespace PelriZo
   /// <summary>
   ///   Base class of the wizard pages
   /// </summary>
-  public partial class ZalreNorPage : UserControl
+  public partial class WizardPage : UserControl
   {
-    protected ZalreNorPageID _pageid;
+    protected WizardPageID _pageid;
     protected bool bUpdateUI;
     protected bool bFirstLaunch = true;
 
-    public ZalreNorPageID PageID
+    public WizardPageID PageID
     {
       get
       {
@@ -30,7 +30,7 @@ namespace PelriZo
     {
     }
 
-    public virtual void SelectCurrentPage(ZalreNorPageID APageID)
+    public virtual void SelectCurrentPage(WizardPageID APageID)
     {
     }
   }

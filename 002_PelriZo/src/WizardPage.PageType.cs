@@ -5,11 +5,11 @@ using System.Windows.Controls;
 namespace PelriZo
 {
     ///<summary>
-    /// ZalreNorPages are where the heart of this sample  lives. This UserControl contains the UI that is displayed
+    /// WizardPages are where the heart of this sample  lives. This UserControl contains the UI that is displayed
     /// when the user interacts with your application.
     ///</summary>
   
-    public enum ZalreNorPageID : uint
+    public enum WizardPageID : uint
     {
         /// <summary>
         /// Default for pages built with the parameterless constructor.
@@ -19,12 +19,12 @@ namespace PelriZo
         ActivationPage,
         ResultPage
     }
-    public partial class ZalreNorPage : UserControl
+    public partial class WizardPage : UserControl
     {
         /// <summary>
-        /// The directive set the type to blank, but this should be changed in the standard ZalreNorPage constructor.
+        /// The directive set the type to blank, but this should be changed in the standard WizardPage constructor.
         /// </summary>
-        public ZalreNorPageID Type { get; private set; }
+        public WizardPageID Type { get; private set; }
 
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace PelriZo
         /// which page to bring up next.
         /// </summary>
         /// <param name="type"></param>
-        public ZalreNorPage(ZalreNorPageID type)
+        public WizardPage(WizardPageID type)
         {
             _pageid = type;
             // Type is set once here and is read-only from outside.
@@ -41,8 +41,8 @@ namespace PelriZo
             this.Loaded += new RoutedEventHandler(OnLoaded);
         }
 
-        public ZalreNorPage()
-            : this(ZalreNorPageID._blank)
+        public WizardPage()
+            : this(WizardPageID._blank)
         {
         }
 
