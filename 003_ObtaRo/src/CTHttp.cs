@@ -192,10 +192,9 @@ namespace ObtaRo
 
 				// The form string is taken from the static field filled by PostForm before the
 				// request began.
-				String postData = _strPostData;
 
 				//  Convert the string data into byte between codings
-				byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+				byte[] byteArray = Encoding.UTF8.GetBytes(_strPostData);
 
 				//  Write to the request stream and close it
 				postStream.Write(byteArray, 0, byteArray.Length);
@@ -340,7 +339,6 @@ namespace ObtaRo
                 // This catch also covers a failure that EndGetResponse reports as an exception.
                 // The -2 code replaces any earlier value.
                 _strErrCode = "-2";                         //  error code -2 for exceptions in HTTP processing
-				_strErrExceptionMsg = strMsg;
 			}
 			// Set runs on both the success path and the error path here, so PostForm stops waiting
 			// as soon as a response attempt finishes.
